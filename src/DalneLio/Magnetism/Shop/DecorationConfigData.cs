@@ -13,6 +13,7 @@ namespace DalneLio.Magnetism.Shop
         public DecorationItemType DecorationType { get; set; }
         public ItemLootSource LootSource { get; set; }
         public int ObtainLimit { get; set; }
+        public int Layout { get; set; }
         #endregion
 
         #region Data Source

@@ -1,0 +1,10 @@
+namespace DalneLio.Magnetism.Battle
+{
+    public enum SectionHeroType
+    {
+        BlueCube,
+        BlueCircle,
+        RedCube,
+        RedCircle
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DalneLio.Magnetism.Battle
+{
+    /// <summary>
+    /// The battle's buttons; the invincible button shows the skill points left.
+    /// </summary>
+    public class SectionUIView : MonoBehaviour
+    {
+        public Button InvincibleButton;
+        public Text InvincibleNumText;
+
+        void Start()
+        {
+            SetInvincibleButtonState();
+        }
+
+        public void SetInvincibleButtonState()
+        {
+            int num = PlayerModel.Instance.InvincibleNum;
+            InvincibleNumText.text = num.ToString();
+            InvincibleButton.interactable = num > 0;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the Google Mobile Ads SDK: the interfaces the game implements for in-app purchases.
+namespace GoogleMobileAds.Api
+{
+    public interface IInAppPurchaseResult
+    {
+        string ProductId { get; }
+        void FinishPurchase();
+    }
+
+    public interface IInAppPurchaseHandler
+    {
+        void OnInAppPurchaseFinished(IInAppPurchaseResult result);
+        bool IsValidPurchase(string sku);
+        string AndroidPublicKey { get; }
+    }
+}
+
+namespace GoogleMobileAds
+{
+    /// <summary>The game only imports this namespace.</summary>
+    public static class GoogleMobileAdsNamespace
+    {
+    }
+}
