@@ -97,9 +97,15 @@ namespace UnityEngine
         }
 
         /// <summary>Taps the button at a path from a root, or on the object of that unique name.</summary>
+        /// <summary>The active object at a path from a root, or at the end of a path, or of that name.</summary>
+        public static GameObject Find(string path)
+        {
+            return GameObject.Find(path) ?? Scene.AllObjects().FirstOrDefault(g => g.activeInHierarchy && FullPath(g).EndsWith("/" + path));
+        }
+
         public static string Click(string path)
         {
-            var go = GameObject.Find(path) ?? Scene.AllObjects().FirstOrDefault(g => g.activeInHierarchy && FullPath(g).EndsWith("/" + path));
+            var go = Find(path);
             if (go == null) return "no active object " + path;
             var button = go.GetComponent<UI.Button>();
             if (button == null) return path + " is no button";

@@ -94,7 +94,7 @@ namespace UnityEngine
         static void SleepTree(GameObject go)
         {
             if (!go.activeSelf) return;
-            foreach (var c in go.components.ToArray())
+            foreach (var c in go.components.ToArray().Reverse())
                 if (c is MonoBehaviour mb && mb.awoken && mb.enabled && !mb.destroyed) Send(mb, "OnDisable");
             foreach (var child in go.transform.children.ToArray()) SleepTree(child.gameObject);
         }
@@ -183,7 +183,7 @@ namespace UnityEngine
         static void DestroyTree(GameObject go)
         {
             foreach (var child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
-            foreach (var c in go.components.ToArray())
+            foreach (var c in go.components.ToArray().Reverse())
                 if (c is MonoBehaviour mb && mb.awoken) Send(mb, "OnDestroy");
             foreach (var c in go.components) c.destroyed = true;
             go.destroyed = true;

@@ -32,6 +32,7 @@ namespace DalneLio.Magnetism
 		void Awake()
 		{
 			Instance = this;
+			SetLanguage();
 			Debug.SetEnableDebugMode(ENABLE_DEBUG);
 			GameSceneManager.Instance.InitRoot();
 			menuRoot = GameObject.Find("DefaultCanvas").transform;

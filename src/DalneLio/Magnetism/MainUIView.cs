@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DalneLio.Magnetism
+{
+    /// <summary>
+    /// The menu's bar: the player's diamonds and energy, kept current by the model's signals.
+    /// </summary>
+    public class MainUIView : MonoBehaviour
+    {
+        public Text MoneyText;
+        public Text HealthText;
+
+        void Awake()
+        {
+            SignalManager.ChangeMoneyNumSignal.AddListener(OnMoneyChanged);
+            SignalManager.ChangeHealthNumSignal.AddListener(OnHealthChanged);
+            OnMoneyChanged(PlayerModel.Instance.MoneyNum);
+            OnHealthChanged(PlayerModel.Instance.CurrentHealth);
+        }
+
+        void OnDestroy()
+        {
+            SignalManager.ChangeMoneyNumSignal.RemoveListener(OnMoneyChanged);
+            SignalManager.ChangeHealthNumSignal.RemoveListener(OnHealthChanged);
+        }
+
+        private void OnMoneyChanged(int money)
+        {
+            MoneyText.text = money.ToString();
+        }
+
+        private void OnHealthChanged(int health)
+        {
+            HealthText.text = string.Format("{0}/{1}", health, GameConfigModel.Instance.HealthMax);
+        }
+    }
+}
