@@ -159,9 +159,13 @@ namespace UnityEngine
             return client.SendAsync(request).GetAwaiter().GetResult();
         }
 
+        static Task lastSent = Task.CompletedTask;
+
+        /// <summary>Requests leave one after another, in the order they were made.</summary>
         Task Send(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            return Task.Run(() =>
+            lock (pending)
+                return lastSent = lastSent.ContinueWith(_ =>
             {
                 try
                 {
@@ -178,7 +182,7 @@ namespace UnityEngine
                     text = string.Empty;
                     bytes = new byte[0];
                 }
-            });
+            }, TaskScheduler.Default);
         }
 
         /// <summary>A yielded request finishes before the game goes on, as a quick network would.</summary>

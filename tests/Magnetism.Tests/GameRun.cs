@@ -82,3 +82,24 @@ namespace Magnetism.Tests
         }
     }
 }
+
+namespace Magnetism.Tests
+{
+    /// <summary>The server stand-in on a free loopback port, with the game's requests sent to it.</summary>
+    public sealed class ServerRun : System.IDisposable
+    {
+        public Servers.StandInServer Server { get; }
+
+        public ServerRun()
+        {
+            Server = new Servers.StandInServer(Servers.StandInServer.FreePort(), System.IO.Directory.CreateTempSubdirectory("servers").FullName);
+            System.Environment.SetEnvironmentVariable("WWW_REDIRECT", "http://127.0.0.1:" + Server.Port);
+        }
+
+        public void Dispose()
+        {
+            System.Environment.SetEnvironmentVariable("WWW_REDIRECT", null);
+            Server.Dispose();
+        }
+    }
+}
