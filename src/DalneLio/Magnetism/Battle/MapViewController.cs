@@ -22,9 +22,13 @@ namespace DalneLio.Magnetism.Battle
             Instance = this;
         }
 
+        /// <summary>
+        /// The map is the last of the menu to load: once it shows, the menu may fade in.
+        /// </summary>
         void Start()
         {
             ShowMap(BattleManager.Instance.CurrentMap);
+            GameSceneManager.Instance.IsLoadSceneFinish = true;
         }
 
         void OnDestroy()
