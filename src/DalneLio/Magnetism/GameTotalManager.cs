@@ -172,6 +172,7 @@ namespace DalneLio.Magnetism
         // load the data for our battle
         void LoadBattleScene()
         {
+            if (!PlayerModel.Instance.UnlimitedEnergy) PlayerModel.Instance.CurrentHealth--;
             StartCoroutine(LoadSceneObject("Global/SectionUICanvas", null, false));
             BattleManager.Instance.CreateSection(BattleManager.Instance.CurrentSection, nativeRoot, false);
         }
