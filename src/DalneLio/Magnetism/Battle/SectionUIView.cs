@@ -16,6 +16,15 @@ namespace DalneLio.Magnetism.Battle
             SetInvincibleButtonState();
         }
 
+        /// <summary>
+        /// Plays the section again: this battle UI goes and the section is rebuilt in place.
+        /// </summary>
+        public void OnClickRestart()
+        {
+            Destroy(gameObject);
+            GameTotalManager.Instance.RestartBattleSceneLoadHandler();
+        }
+
         public void SetInvincibleButtonState()
         {
             int num = PlayerModel.Instance.InvincibleNum;
