@@ -1,5 +1,5 @@
 // Stand-in for Android Native's Google Play billing (AndroidInAppPurchaseManager): a store that
-// lists its catalog with prices and answers every purchase unpaid. Only a test's own call sets
+// lists its catalog with prices and answers every purchase unpaid, each answer a frame later. Only a test's own call sets
 // Paid; a test can also make the store unreachable, so that it never answers.
 using System;
 using System.Collections.Generic;
@@ -79,16 +79,22 @@ public class AndroidInAppPurchaseManager
                     SKU = sku, Title = sku, Price = price, PriceCurrencyCode = "USD",
                     LocalizedPrice = "$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
                 });
-        IsConnected = true;
-        ActionBillingSetupFinished?.Invoke(new BillingResult { isSuccess = true, message = "connected" });
+        UnityEngine.Host.NextFrame(() =>
+        {
+            IsConnected = true;
+            ActionBillingSetupFinished?.Invoke(new BillingResult { isSuccess = true, message = "connected" });
+        });
     }
 
     public void purchase(string sku)
     {
         if (!IsConnected) return;
         bool paid = Paid && catalog.ContainsKey(sku);
-        if (paid) Inventory.purchased.Add(sku);
-        ActionProductPurchased?.Invoke(new BillingResult { isSuccess = paid, SKU = sku, message = paid ? "purchased" : "unpaid" });
+        UnityEngine.Host.NextFrame(() =>
+        {
+            if (paid) Inventory.purchased.Add(sku);
+            ActionProductPurchased?.Invoke(new BillingResult { isSuccess = paid, SKU = sku, message = paid ? "purchased" : "unpaid" });
+        });
     }
 
     public void consume(string sku)

@@ -52,6 +52,11 @@ namespace UnityEngine
             Time.unscaledTime += Time.FrameLength;
             Time.realtimeSinceStartup += Time.FrameLength;
 
+            foreach (var answer in answers.ToArray())
+            {
+                answers.Remove(answer);
+                answer();
+            }
             Scene.StartPending();
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
             {
@@ -164,12 +169,21 @@ namespace UnityEngine
             Scene.Clear();
             Coroutines.running.Clear();
             Invokes.Clear();
+            answers.Clear();
             WWW.WaitAll();
             ResetHandlers?.Invoke();
             Quitting = false;
             Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.fixedTime = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;
+        }
+
+        static readonly List<Action> answers = new List<Action>();
+
+        /// <summary>An outside service's answer, which arrives at the start of the next frame.</summary>
+        internal static void NextFrame(Action answer)
+        {
+            answers.Add(answer);
         }
 
         /// <summary>Packages of the stand-in that keep state for one run clear it here.</summary>

@@ -13,6 +13,16 @@ namespace DalneLio.Magnetism.Shop
 
         private Button button;
 
+        void Awake()
+        {
+            BaseAwake();
+        }
+
+        void Start()
+        {
+            BaseStart();
+        }
+
         protected void BaseAwake()
         {
             button = GetComponent<Button>();

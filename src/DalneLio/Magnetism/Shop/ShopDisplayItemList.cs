@@ -44,6 +44,11 @@ namespace DalneLio.Magnetism.Shop
                 GameObject entry = Instantiate(itemType == DecorationItemType.Skin ? SkinItemPref : ItemPref, ListRoot);
                 entry.name = item.ID.ToString();
                 entry.GetComponent<ShopBaseItem>().ItemId = item.ID;
+                ShopSkinItem skinItem = entry.GetComponent<ShopSkinItem>();
+                if (skinItem != null)
+                {
+                    skinItem.DisplayItemList = this;
+                }
             }
         }
 

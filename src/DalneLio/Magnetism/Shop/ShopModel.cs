@@ -72,6 +72,7 @@ namespace DalneLio.Magnetism.Shop
                     instance.ItemLayoutDictionary[item.ID] = item.Layout;
                 }
             }
+            instance.CurrentSelectedItemId = 100;
             instance.CurrentSelectedSkinItemId = 100;
             instance.CurrentItemListType = DecorationItemType.FingerFX;
         }
@@ -127,9 +128,16 @@ namespace DalneLio.Magnetism.Shop
             }
         }
 
+        /// <summary>
+        /// Shows another type of items, with the one the player wears selected.
+        /// </summary>
         public void ChangeItemListType(DecorationItemType itemType)
         {
             CurrentItemListType = itemType;
+            PlayerModel player = PlayerModel.Instance;
+            CurrentSelectedItemId = itemType == DecorationItemType.Skin ? player.CurrentSkinId
+                : itemType == DecorationItemType.Clothing ? player.CurrentClothingId : player.CurrentFingerFXId;
+            CurrentSelectedItemState = GetItemState(CurrentSelectedItemId);
             if (changeItemListTypeListener != null)
             {
                 changeItemListTypeListener(itemType);
