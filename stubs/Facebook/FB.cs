@@ -2,7 +2,8 @@
 // friends and its app requests come from the JSON file that FACEBOOK_ACCOUNT names:
 //   {"id": "...", "name": "...", "friends": [{"id", "name"}],
 //    "apprequests": [{"id": "...", "from": {"id": "...", "name": "..."}}], "login": "cancel"}
-// Unset (or no such file), sign-in fails. Deleted requests stay deleted for the run. Purchases,
+// Unset (or no such file), sign-in fails. A sign-in is remembered in the data folder
+// (Facebook.token), as the SDK keeps its token. Deleted requests stay deleted for the run. Purchases,
 // app activations and app requests are kept as lines in Facebook.log in the data folder.
 using System;
 using System.Collections.Generic;
@@ -62,9 +63,18 @@ namespace Facebook.Unity
             File.AppendAllText(Path.Combine(Application.persistentDataPath, "Facebook.log"), line + "\n");
         }
 
+        static string TokenFile { get { return Path.Combine(Application.persistentDataPath, "Facebook.token"); } }
+
+        static JsonData Account()
+        {
+            string file = Environment.GetEnvironmentVariable("FACEBOOK_ACCOUNT");
+            return string.IsNullOrEmpty(file) || !File.Exists(file) ? null : JsonMapper.ToObject(File.ReadAllText(file));
+        }
+
         public static void Init(InitDelegate onInitComplete)
         {
             IsInitialized = true;
+            if (File.Exists(TokenFile) && (account = Account()) != null) IsLoggedIn = true;
             onInitComplete?.Invoke();
         }
 
@@ -76,18 +86,16 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             var result = new Result();
-            string file = Environment.GetEnvironmentVariable("FACEBOOK_ACCOUNT");
-            if (string.IsNullOrEmpty(file) || !File.Exists(file)) result.Error = "Login failed: no account";
+            var data = Account();
+            if (data == null) result.Error = "Login failed: no account";
+            else if (data.Keys.Contains("login") && data["login"].ToString() == "cancel") result.Cancelled = true;
             else
             {
-                var data = JsonMapper.ToObject(File.ReadAllText(file));
-                if (data.Keys.Contains("login") && data["login"].ToString() == "cancel") result.Cancelled = true;
-                else
-                {
-                    account = data;
-                    IsLoggedIn = true;
-                    result.RawResult = "{\"access_token\":\"" + Guid.NewGuid().ToString("N") + "\",\"user_id\":\"" + data["id"] + "\"}";
-                }
+                account = data;
+                IsLoggedIn = true;
+                string token = Guid.NewGuid().ToString("N");
+                File.WriteAllText(TokenFile, token);
+                result.RawResult = "{\"access_token\":\"" + token + "\",\"user_id\":\"" + data["id"] + "\"}";
             }
             callback?.Invoke(result);
         }

@@ -182,7 +182,7 @@ namespace DalneLio.Magnetism{
 				return;
 			
 			// Under button nodes
-			DisplayItemUnderButtonNodes (mode,map,playerList);
+			DisplayItemUnderButtonNodes (mode,map,Distinct(playerList,mode));
 		}
 
 		void DisplayItemUnderButtonNodes(PlayMode mode,GameObject map,List<FriendPlayer> players){
