@@ -32,6 +32,9 @@ namespace Servers
         readonly State state;
         readonly Thread thread;
 
+        /// <summary>How long Kakao Story takes to answer a post.</summary>
+        public TimeSpan StoryDelay { get; set; }
+
         /// <summary>Whether a signed-in Kakao user may post to Kakao Story.</summary>
         public bool StoryUser { get; set; } = true;
         public int Port { get; }
@@ -234,6 +237,7 @@ namespace Servers
                 case "/v1/api/story/post/photo":
                 case "/v1/api/story/post/note":
                     {
+                        Thread.Sleep(StoryDelay);
                         Report("kakao_" + path.Substring(path.LastIndexOf('/') + 1), form);
                         Answer(ctx, 200, "{\"id\":\"" + Guid.NewGuid().ToString("N") + "\"}");
                         return;

@@ -185,10 +185,17 @@ namespace UnityEngine
             }, TaskScheduler.Default);
         }
 
-        /// <summary>A yielded request finishes before the game goes on, as a quick network would.</summary>
+        bool waited;
+
+        /// <summary>
+        /// A yielded request that answers within two seconds finishes before the game goes on, as a
+        /// quick network would; a slower one lets the game run on until it answers.
+        /// </summary>
         internal bool WaitDone()
         {
-            task.Wait();
+            if (!waited) task.Wait(TimeSpan.FromSeconds(2));
+            waited = true;
+            if (!task.IsCompleted) return false;
             lock (pending) pending.Remove(task);
             return true;
         }

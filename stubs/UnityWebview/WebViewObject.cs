@@ -1,5 +1,6 @@
 // Stand-in for unity-webview (WebViewObject): it loads a page through the same redirect as WWW,
-// follows the page's redirects, and reports the address it lands on to the game's callback.
+// follows the page's redirects, and reports the address it lands on to the game's callback in the
+// next frame.
 using System;
 using System.Net;
 using UnityEngine;
@@ -26,6 +27,11 @@ public class WebViewObject : MonoBehaviour
     }
 
     public void LoadURL(string url)
+    {
+        Host.NextFrame(() => Load(url));
+    }
+
+    void Load(string url)
     {
         string current = url;
         try
