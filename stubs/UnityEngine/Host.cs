@@ -176,6 +176,7 @@ namespace UnityEngine
             Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.fixedTime = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;
+            DG.Tweening.DOTween.timeScale = 1f;
         }
 
         static readonly List<Action> answers = new List<Action>();

@@ -152,6 +152,21 @@ namespace Magnetism.Tests
         }
 
         [Fact]
+        public void ASkillPointBoughtInBattleShowsOnTheInvincibleButton()
+        {
+            using (var game = EnterSection100())
+            {
+                game.Click("SectionUICanvas(Clone)/SkillPointButton");
+                game.Run(1f);
+                Assert.True(Time.timeScale < 0.001f);
+                game.Click("BuySkillPointCanvas(Clone)/BuyButton");
+                Assert.Equal("2", game.Find("InvincibleButton/Count").GetComponent<UnityEngine.UI.Text>().text);
+                game.Run(0.6f);
+                Assert.Equal(1f, Time.timeScale);
+            }
+        }
+
+        [Fact]
         public void ARestartLeavesOneCopyOfEachPart()
         {
             using (var game = EnterSection100())

@@ -54,6 +54,10 @@ namespace Magnetism.Tests
                 Assert.NotNull(game.Find("BuyDiamondCanvas(Clone)"));
                 Assert.Equal(100, PlayerModel.Instance.NewDaySection);
                 Assert.Equal(5, PlayerModel.Instance.MoneyNum);
+                PlayerModel.Instance.CurrentHealth = 0;
+                game.Click("Section100");
+                game.Run(0.6f);
+                Assert.NotNull(game.Find("FillEnergyWindow(Clone)"));
             }
         }
 
@@ -119,6 +123,17 @@ namespace Magnetism.Tests
                 game.Click("NextMap");
                 Assert.NotNull(game.Find("Section815"));
                 Assert.Equal(815, p.NewDaySection);
+            }
+        }
+
+        [Fact]
+        public void TheDeveloperToolOpensEverySection()
+        {
+            using (var game = new GameRun().ToMenu())
+            {
+                DebugManager.Instance.OpenAllSections();
+                Assert.False(Locked(114));
+                Assert.Equal(814, PlayerModel.Instance.NewNightSection);
             }
         }
 

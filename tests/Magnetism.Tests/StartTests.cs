@@ -13,7 +13,10 @@ namespace Magnetism.Tests
         {
             using (var game = new GameRun())
             {
-                game.Run(1f);
+                game.Run(0.1f);
+                Assert.Equal(GameScene.Logo, GameSceneManager.Instance.CurrentScene);
+                Assert.Null(game.Find("MaskCanvas/BlackMask/Mask"));
+                game.Run(0.9f);
                 Assert.NotNull(game.Find("Logo(Clone)"));
                 Assert.Equal(GameScene.Logo, GameSceneManager.Instance.CurrentScene);
                 game.Run(8f);

@@ -1,3 +1,4 @@
+using DG.Tweening;
 using UnityEngine;
 
 namespace DalneLio.Magnetism
@@ -56,11 +57,22 @@ namespace DalneLio.Magnetism
         }
 
         /// <summary>
-        /// Keeps the indicator turning at its own speed whatever the game's time scale.
+        /// Keeps the tweens (the windows' and the indicator's) at their own speed while the game
+        /// is all but paused; they follow the game's time again once it runs at full speed.
         /// </summary>
         public void ResetTimescale()
         {
-            LoadingAnimation.timeScale = Time.timeScale > 0f ? 1f / Time.timeScale : 1f;
+            DOTween.timeScale = Time.timeScale > 0f ? 1f / Time.timeScale : 1f;
+            LoadingAnimation.timeScale = DOTween.timeScale;
+        }
+
+        void Update()
+        {
+            if (Time.timeScale == 1f && DOTween.timeScale != 1f)
+            {
+                DOTween.timeScale = 1f;
+                LoadingAnimation.timeScale = 1f;
+            }
         }
     }
 }
