@@ -172,7 +172,11 @@ namespace DalneLio.Magnetism
         // load the data for our battle
         void LoadBattleScene()
         {
-            if (!PlayerModel.Instance.UnlimitedEnergy) PlayerModel.Instance.CurrentHealth--;
+            if (!PlayerModel.Instance.UnlimitedEnergy)
+            {
+                PlayerModel.Instance.CurrentHealth--;
+                PlayerModel.Instance.SavePlayerModel();
+            }
             StartCoroutine(LoadSceneObject("Global/SectionUICanvas", null, false));
             BattleManager.Instance.CreateSection(BattleManager.Instance.CurrentSection, nativeRoot, false);
         }

@@ -4,12 +4,14 @@ using UnityEngine.UI;
 namespace DalneLio.Magnetism
 {
     /// <summary>
-    /// The menu's bar: the player's diamonds and energy, kept current by the model's signals.
+    /// The menu's bar: the player's diamonds and energy, kept current by the model's signals, and
+    /// how far the next point of energy has come back.
     /// </summary>
     public class MainUIView : MonoBehaviour
     {
         public Text MoneyText;
         public Text HealthText;
+        public Image HealthRecoverBar;
 
         void Awake()
         {
@@ -17,6 +19,11 @@ namespace DalneLio.Magnetism
             SignalManager.ChangeHealthNumSignal.AddListener(OnHealthChanged);
             OnMoneyChanged(PlayerModel.Instance.MoneyNum);
             OnHealthChanged(PlayerModel.Instance.CurrentHealth);
+        }
+
+        void Update()
+        {
+            HealthRecoverBar.fillAmount = TimeManager.GetHealthRecoverRemainPercent();
         }
 
         void OnDestroy()
