@@ -26,7 +26,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InBack, OutBack }
+    public enum Ease { Unset, Linear, OutQuad, InBack, OutBack }
 
     public enum LoopType { Restart, Yoyo, Incremental }
 
@@ -38,7 +38,7 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
-        internal bool autoKill = true, speedBased, independentUpdate, started, playing = true, complete, killed, nested;
+        internal bool autoKill = true, speedBased, started, playing = true, complete, killed, nested;
         internal UnityEngine.Object target;
         internal TweenCallback onComplete;
 
@@ -105,8 +105,6 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
                 case Ease.InBack: return t * t * ((s + 1) * t - s);
                 case Ease.OutBack: { float u = t - 1; return u * u * ((s + 1) * u + s) + 1; }
                 default: return t * (2 - t);
@@ -133,9 +131,6 @@ namespace DG.Tweening
         }
 
         public bool IsPlaying() { return playing && !killed && !complete; }
-        public bool IsComplete() { return complete; }
-        public void Pause() { playing = false; }
-        public void Play() { if (!complete) playing = true; }
     }
 
     public abstract class Tweener : Tween { }
@@ -174,8 +169,6 @@ namespace DG.Tweening
     public sealed class Sequence : Tween
     {
         readonly List<KeyValuePair<float, Tween>> children = new List<KeyValuePair<float, Tween>>();
-        float lastStart;
-
         internal Sequence()
         {
             ease = Ease.Linear;
@@ -184,23 +177,8 @@ namespace DG.Tweening
 
         public Sequence Append(Tween t)
         {
-            lastStart = duration;
             Adopt(duration, t);
             duration += t.FullDuration;
-            return this;
-        }
-
-        public Sequence Join(Tween t)
-        {
-            Adopt(lastStart, t);
-            duration = Math.Max(duration, lastStart + t.FullDuration);
-            return this;
-        }
-
-        public Sequence Insert(float atPosition, Tween t)
-        {
-            Adopt(atPosition, t);
-            duration = Math.Max(duration, atPosition + t.FullDuration);
             return this;
         }
 
@@ -249,7 +227,7 @@ namespace DG.Tweening
             {
                 try
                 {
-                    t.Update((t.independentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * timeScale);
+                    t.Update(Time.deltaTime * timeScale);
                 }
                 catch (Exception)
                 {
@@ -263,11 +241,6 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
             return new TweenerCore<float>(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t) { distance = (a, b) => Math.Abs(b - a) };
-        }
-
-        public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
-        {
-            return new TweenerCore<int>(getter, setter, endValue, duration, (a, b, t) => (int)Math.Round(a + (b - a) * t));
         }
 
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
@@ -298,9 +271,7 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
         public static T SetAutoKill<T>(this T t) where T : Tween { t.autoKill = true; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween { t.speedBased = isSpeedBased; return t; }
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.independentUpdate = isIndependentUpdate; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
     }
 

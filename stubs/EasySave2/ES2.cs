@@ -121,11 +121,6 @@ public static class ES2
         return File.Exists(FilePath(key));
     }
 
-    public static void Delete(string key)
-    {
-        File.Delete(FilePath(key));
-    }
-
     public static List<T> LoadList<T>(string key)
     {
         return Load<List<T>>(key);

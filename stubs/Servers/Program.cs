@@ -1,4 +1,4 @@
-// Starts the stand-in servers: dotnet run --project stubs/Servers -- --port 8765 --data DIR
+// Stand-in for the game's servers and Kakao's API, started by: dotnet run --project stubs/Servers -- --port 8765 --data DIR
 using System;
 using System.Threading;
 using Servers;

@@ -63,12 +63,6 @@ namespace Spine
             return entry;
         }
 
-        public TrackEntry GetCurrent(int trackIndex)
-        {
-            tracks.TryGetValue(trackIndex, out var e);
-            return e;
-        }
-
         internal void Update(float delta)
         {
             foreach (var pair in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, TrackEntry>>(tracks))

@@ -38,8 +38,6 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-
         public byte[] EncodeToPNG()
         {
             var raw = new MemoryStream();
@@ -127,14 +125,12 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
     }
 
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
     }
 
     public sealed class ParticleSystem : Component
@@ -155,8 +151,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool mute { get; set; }
         public bool isPlaying { get; private set; }
 
         [NonSerialized]

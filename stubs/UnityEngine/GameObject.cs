@@ -110,21 +110,6 @@ namespace UnityEngine
                 Collect(child.gameObject, includeInactive, result);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = tr; t != null; t = t.parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public bool CompareTag(string t)
-        {
-            return tag == t;
-        }
-
         /// <summary>Finds an active object in the scene by name, or by a path from a root.</summary>
         public static GameObject Find(string name)
         {
@@ -166,8 +151,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObjectRef.GetComponentInParent<T>(); }
-        public bool CompareTag(string t) { return gameObjectRef.CompareTag(t); }
     }
 
     public class Behaviour : Component

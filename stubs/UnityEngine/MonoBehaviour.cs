@@ -21,22 +21,6 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = Scene.FindMethod(GetType(), methodName, 0);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.stopped = true;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Coroutines.StopWhere(c => c.routine == routine);
-        }
-
         public void StopAllCoroutines()
         {
             Coroutines.StopWhere(c => c.owner == this);
@@ -60,11 +44,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Invokes.Cancel(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Invokes.IsInvoking(this, methodName);
         }
 
         public static void print(object message)
@@ -99,13 +78,10 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public class AsyncOperation : YieldInstruction
     {
         internal int readyFrame;
         public bool isDone { get { return Time.frameCount >= readyFrame; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     public sealed class ResourceRequest : AsyncOperation
@@ -214,11 +190,6 @@ namespace UnityEngine
         internal static void Cancel(MonoBehaviour target, string method)
         {
             calls.RemoveAll(c => c.target == (object)target && (method == null || c.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return calls.Exists(c => c.target == (object)target && c.method == method);
         }
 
         internal static void Clear()

@@ -49,11 +49,6 @@ namespace UnityEngine
             return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         }
 
-        public int GetInstanceID()
-        {
-            return GetHashCode();
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().Name + ")";
@@ -87,24 +82,9 @@ namespace UnityEngine
             Scene.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!Alive(obj)) return;
-            Scene.DestroyNow(obj);
-        }
-
-        public static void DontDestroyOnLoad(Object obj)
-        {
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Scene.AllActiveComponents().OfType<T>().ToArray();
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return Scene.AllActiveComponents().OfType<T>().FirstOrDefault();
         }
     }
 }
