@@ -13,14 +13,7 @@ namespace UnityEngine
         bool active = true;
         Transform tr;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true, false) { }
-
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (var t in types) AddComponent(t);
-        }
 
         internal GameObject(string name, bool inScene, bool rect)
         {
@@ -39,9 +32,6 @@ namespace UnityEngine
         {
             get { return inScene && !destroyed && active && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); }
         }
-
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public void SetActive(bool value)
         {
@@ -82,11 +72,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return (T)(object)GetComponent(typeof(T));
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -138,7 +123,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return gameObjectRef; } }
         public Transform transform { get { return gameObjectRef.transform; } }
-        public string tag { get { return gameObjectRef.tag; } set { gameObjectRef.tag = value; } }
 
         public override string name
         {
@@ -148,7 +132,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
         public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
     }

@@ -118,7 +118,6 @@ namespace UnityEngine
         public string text { get; private set; }
         public byte[] bytes { get; private set; }
         public bool isDone { get { return task.IsCompleted; } }
-        public Texture2D texture { get { return new Texture2D(Resources.BlankSize, Resources.BlankSize); } }
 
         public WWW(string url) : this(url, (byte[])null, null) { }
 
