@@ -19,7 +19,7 @@ public static class ES2
         {
             path = key.Substring(0, query);
             if (key.Substring(query + 1).Contains("savelocation=resources"))
-                folder = Path.Combine(System.AppContext.BaseDirectory, "Resources");
+                folder = Prefabs.ResourcesFolder;
         }
         return Path.Combine(folder, path);
     }

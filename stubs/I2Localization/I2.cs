@@ -34,7 +34,7 @@ namespace I2.Loc
             {
                 if (terms == null)
                 {
-                    string file = Path.Combine(System.AppContext.BaseDirectory, "Resources", "I2Languages.json");
+                    string file = Path.Combine(Prefabs.ResourcesFolder, "I2Languages.json");
                     terms = File.Exists(file)
                         ? JsonMapper.ToObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(file))
                         : new Dictionary<string, Dictionary<string, string>>();
