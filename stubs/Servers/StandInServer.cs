@@ -32,8 +32,14 @@ namespace Servers
         readonly State state;
         readonly Thread thread;
 
-        /// <summary>How long Kakao Story takes to answer a post.</summary>
-        public TimeSpan StoryDelay { get; set; }
+        readonly ManualResetEventSlim storyAnswers = new ManualResetEventSlim(true);
+
+        /// <summary>While true, Kakao Story keeps its answers to posts until the caller sets it false again.</summary>
+        public bool HoldStoryAnswers
+        {
+            get { return !storyAnswers.IsSet; }
+            set { if (value) storyAnswers.Reset(); else storyAnswers.Set(); }
+        }
 
         /// <summary>Whether a signed-in Kakao user may post to Kakao Story.</summary>
         public bool StoryUser { get; set; } = true;
@@ -237,7 +243,7 @@ namespace Servers
                 case "/v1/api/story/post/photo":
                 case "/v1/api/story/post/note":
                     {
-                        Thread.Sleep(StoryDelay);
+                        storyAnswers.Wait();
                         Report("kakao_" + path.Substring(path.LastIndexOf('/') + 1), form);
                         Answer(ctx, 200, "{\"id\":\"" + Guid.NewGuid().ToString("N") + "\"}");
                         return;
@@ -248,6 +254,7 @@ namespace Servers
 
         public void Dispose()
         {
+            storyAnswers.Set();
             listener.Close();
         }
     }

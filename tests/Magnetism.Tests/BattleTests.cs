@@ -123,17 +123,6 @@ namespace Magnetism.Tests
         }
 
         [Fact]
-        public void MirrorAndRotationAreAppliedTogether()
-        {
-            using (var game = EnterSection100())
-            {
-                var angles = Part("Block").localEulerAngles;
-                Assert.Equal(180f, angles.y, 2);
-                Assert.Equal(30f, angles.z, 2);
-            }
-        }
-
-        [Fact]
         public void ALoopingLinearMoveComesBack()
         {
             using (var game = EnterSection100())

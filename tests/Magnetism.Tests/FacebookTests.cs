@@ -15,11 +15,17 @@ namespace Magnetism.Tests
         const string Account = "{\"id\":\"1001\",\"name\":\"Ann\",\"friends\":[{\"id\":\"2001\",\"name\":\"Bob\"},{\"id\":\"2002\",\"name\":\"Cid\"}],"
             + "\"apprequests\":[{\"id\":\"r1\",\"from\":{\"id\":\"2001\",\"name\":\"Bob\"}},{\"id\":\"r2\",\"from\":{\"id\":\"2002\",\"name\":\"Cid\"}}]}";
 
-        static void UseAccount(string json)
+        /// <summary>The Facebook account of the tests in its scope (none for null), cleared when it ends.</summary>
+        sealed class UseAccount : IDisposable
         {
-            string file = Path.Combine(Directory.CreateTempSubdirectory("facebook").FullName, "account.json");
-            File.WriteAllText(file, json);
-            Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", file);
+            public UseAccount(string json)
+            {
+                string file = json == null ? null : Path.Combine(Directory.CreateTempSubdirectory("facebook").FullName, "account.json");
+                if (file != null) File.WriteAllText(file, json);
+                Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", file);
+            }
+
+            public void Dispose() { Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null); }
         }
 
         static void KnownPlayer(ServerRun server, string id, int day, int night)
@@ -51,7 +57,7 @@ namespace Magnetism.Tests
             {
                 KnownPlayer(server, "2001", 103, 100);
                 KnownPlayer(server, "2002", 105, 101);
-                UseAccount(Account);
+                using (new UseAccount(Account))
                 using (var game = LoginWithFacebook())
                 {
                     dir = game.DataDir;
@@ -67,6 +73,7 @@ namespace Magnetism.Tests
                     Assert.Equal("Cid", Marker(101));
                     Assert.Null(Marker(103));
                 }
+                using (new UseAccount(Account))
                 using (var game = new GameRun("en_US", dir).ToLogin())
                 {
                     game.Run(3f);
@@ -74,7 +81,6 @@ namespace Magnetism.Tests
                     Assert.Equal(90, PlayerModel.Instance.MoneyNum);
                 }
             }
-            Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null);
         }
 
         [Fact]
@@ -82,8 +88,7 @@ namespace Magnetism.Tests
         {
             foreach (var account in new[] { null, "{\"id\":\"1\",\"name\":\"A\",\"login\":\"cancel\"}" })
             {
-                if (account == null) Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null);
-                else UseAccount(account);
+                using (new UseAccount(account))
                 using (var game = new GameRun().ToLogin())
                 {
                     game.Click("FacebookButton");
@@ -93,7 +98,6 @@ namespace Magnetism.Tests
                     Assert.Equal(GameScene.Loading, GameSceneManager.Instance.CurrentScene);
                 }
             }
-            Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null);
         }
 
         [Fact]
@@ -101,7 +105,7 @@ namespace Magnetism.Tests
         {
             using (var server = new ServerRun())
             {
-                UseAccount("{\"id\":\"1001\",\"name\":\"Ann\",\"friends\":[{\"id\":\"2009\",\"name\":\"Dee\"}]}");
+                using (new UseAccount("{\"id\":\"1001\",\"name\":\"Ann\",\"friends\":[{\"id\":\"2009\",\"name\":\"Dee\"}]}"))
                 using (var game = LoginWithFacebook())
                 {
                     var dee = PlayerFriendsMgr.Instance.ListOfPlayers.Single(p => p.Name == "Dee");
@@ -117,13 +121,14 @@ namespace Magnetism.Tests
                     }
                 }
             }
-            Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null);
         }
 
         [Fact]
         public void FriendsAreKeptOnePerSectionOfTheMode()
         {
-            using var game = new GameRun();
+            // A friend asks the game server for its sections through the statistics manager as it is made.
+            using var game = new GameRun(start: false);
+            new GameObject("Statistics").AddComponent<DJTJMgr>();
             var players = new List<PlayerFriendsMgr.FriendPlayer>();
             foreach (var (day, night) in new[] { (103, 100), (103, 101), (104, 101) })
                 players.Add(new PlayerFriendsMgr.FriendPlayer("x", "n", PlayerFriendsMgr.CHANNEL.FACEBOOK) { DaySection = day, NightSection = night });
@@ -134,7 +139,7 @@ namespace Magnetism.Tests
         [Fact]
         public void TheInviteWindowShowsTheRewardedCount_AndSendsARequestToFriendsWhoDoNotPlay()
         {
-            UseAccount(Account);
+            using (new UseAccount(Account))
             using (var game = new GameRun().ToMenu())
             {
                 Facebook.Unity.FB.LogInWithReadPermissions(null, r => { });
@@ -148,7 +153,6 @@ namespace Magnetism.Tests
                 game.Run(1f);
                 Assert.Null(game.Find("AppRequestWindow(Clone)"));
             }
-            Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null);
         }
     }
 }

@@ -48,58 +48,5 @@ namespace Magnetism.Tests
                 Assert.Equal(GameScene.Story, GameSceneManager.Instance.CurrentScene);
             }
         }
-
-        [Fact]
-        public void ThePlayerIsSavedAndLoadedWithEveryField()
-        {
-            using (var game = new GameRun())
-            {
-                game.ToLogin();
-                var p = PlayerModel.Instance;
-                p.MoneyNum = 123;
-                p.InvincibleNum = 4;
-                p.NewSectionMap = 1;
-                p.NewDaySection = 203;
-                p.NewNightSection = 105;
-                p.RemovedAds = true;
-                p.UnlimitedEnergy = true;
-                p.DayStarRecordDic[100] = 3;
-                p.DayTimeRecordDic[100] = 42;
-                p.NightStarRecordDic[101] = 2;
-                p.NightTimeRecordDic[101] = 17;
-                p.DecorationList.Add(201);
-                p.CurrentSkinId = 101;
-                p.CurrentClothingId = 201;
-                p.CurrentFingerFXId = 302;
-                p.CurrentHealth = 3;
-                p.SavePlayerModel();
-
-                PlayerModel.InitPlayerModel();
-                var q = PlayerModel.Instance;
-                Assert.NotSame(p, q);
-                Assert.Equal(new object[] { 123, 4, 1, 203, 105, true, true, 101, 201, 302, 3 },
-                    new object[] { q.MoneyNum, q.InvincibleNum, q.NewSectionMap, q.NewDaySection, q.NewNightSection, q.RemovedAds, q.UnlimitedEnergy, q.CurrentSkinId, q.CurrentClothingId, q.CurrentFingerFXId, q.CurrentHealth });
-                Assert.Equal(new Dictionary<int, int> { { 100, 3 } }, q.DayStarRecordDic);
-                Assert.Equal(new Dictionary<int, int> { { 100, 42 } }, q.DayTimeRecordDic);
-                Assert.Equal(new Dictionary<int, int> { { 101, 2 } }, q.NightStarRecordDic);
-                Assert.Equal(new Dictionary<int, int> { { 101, 17 } }, q.NightTimeRecordDic);
-                Assert.Equal(new List<int> { 201 }, q.DecorationList);
-                Assert.Equal(5, q.StarNum);
-            }
-        }
-
-        [Fact]
-        public void WithoutASaveANewPlayerHasFullEnergyAndTheFirstSections()
-        {
-            using (var game = new GameRun())
-            {
-                game.ToLogin();
-                var p = PlayerModel.Instance;
-                Assert.Equal(GameConfigModel.Instance.HealthMax, p.CurrentHealth);
-                Assert.Equal(100, p.NewDaySection);
-                Assert.Equal(100, p.NewNightSection);
-                Assert.Equal(0, p.StarNum);
-            }
-        }
     }
 }

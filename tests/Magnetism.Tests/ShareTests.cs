@@ -139,10 +139,11 @@ namespace Magnetism.Tests
             using (var server = new ServerRun())
             using (var game = KakaoMenu(server))
             {
-                server.Server.StoryDelay = TimeSpan.FromSeconds(3);
+                server.Server.HoldStoryAnswers = true;
                 game.Click("ShareButton");
                 game.Click("KakaoSharePanel(Clone)/Content/ShareButton");
                 game.Run(31f);
+                server.Server.HoldStoryAnswers = false;
                 Assert.Equal(Vector3.zero, game.Find("KakaoSharePanel(Clone)").transform.localScale);
                 Assert.Equal("Connection failed. Please try again later.", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
             }

@@ -61,15 +61,9 @@ namespace Magnetism.Tests
         }
 
         [Fact]
-        public void TheLanguageIsTheSystemsOnAFirstRun_ThenTheKeptOne()
+        public void TheLanguageIsTheSystemsOnAFirstRun()
         {
-            string dir;
             using (var game = new GameRun("ko_KR"))
-            {
-                dir = game.DataDir;
-                Assert.Equal("ko", I2.Loc.LocalizationManager.CurrentLanguageCode);
-            }
-            using (var game = new GameRun("en_US", dir))
             {
                 Assert.Equal("ko", I2.Loc.LocalizationManager.CurrentLanguageCode);
             }

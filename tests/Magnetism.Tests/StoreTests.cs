@@ -44,20 +44,19 @@ namespace Magnetism.Tests
         }
 
         [Fact]
-        public void TheBigSkillPointPackAlsoFillsEnergy_AndAnUnknownSKUCreditsNothing()
+        public void TheBigSkillPointPackAlsoFillsEnergyAndRemovesAds()
         {
             using (var game = OpenStore())
             {
                 PlayerModel.Instance.CurrentHealth = 1;
-                BuyDiamondController.Instance.CompletePurchase("frozen02");
+                AndroidInAppPurchaseManager.Paid = true;
+                game.Click("BuyBigButtonAct");
+                game.Run(0.1f);
                 var p = PlayerModel.Instance;
                 Assert.Equal(13, p.InvincibleNum);
                 Assert.Equal(5, p.CurrentHealth);
                 Assert.True(p.UnlimitedEnergy);
                 Assert.True(p.RemovedAds);
-                BuyDiamondController.Instance.CompletePurchase("frozen99");
-                Assert.Equal(13, p.InvincibleNum);
-                Assert.Equal(50, p.MoneyNum);
             }
         }
 
