@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Application, Screen, Input, PlayerPrefs, Debug and the enums and
-// attributes the game uses. Settings come from the environment (GAME_DATA_DIR, LANG).
+// attributes the game uses. Settings come from the environment (GAME_DATA_DIR, LANG, SCREEN_SIZE).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,8 +76,15 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 640;
-        public static int height { get; set; } = 1136;
+        /// <summary>The device's screen in pixels: SCREEN_SIZE such as "750x1334", else 640x1136.</summary>
+        static int[] Size()
+        {
+            string[] size = (Environment.GetEnvironmentVariable("SCREEN_SIZE") ?? "640x1136").Split('x');
+            return new[] { int.Parse(size[0]), int.Parse(size[1]) };
+        }
+
+        public static int width { get { return Size()[0]; } }
+        public static int height { get { return Size()[1]; } }
         public static int sleepTimeout { get; set; }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
     }

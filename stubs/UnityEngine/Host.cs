@@ -101,13 +101,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Taps the button at a path from a root, or on the object of that unique name.</summary>
         /// <summary>The active object at a path from a root, or at the end of a path, or of that name.</summary>
         public static GameObject Find(string path)
         {
             return GameObject.Find(path) ?? Scene.AllObjects().FirstOrDefault(g => g.activeInHierarchy && FullPath(g).EndsWith("/" + path));
         }
 
+        /// <summary>
+        /// Taps the button at a path from a root, or on the object of that unique name; the reason
+        /// why not, when no finger could reach it: scaled to zero, or under a backdrop drawn after it.
+        /// </summary>
         public static string Click(string path)
         {
             var go = Find(path);
@@ -115,8 +118,34 @@ namespace UnityEngine
             var button = go.GetComponent<UI.Button>();
             if (button == null) return path + " is no button";
             if (!button.IsInteractable()) return path + " is not interactable";
+            if (ScaledAway(go.transform)) return path + " is scaled to zero";
+            var order = DrawOrder();
+            var cover = order.Skip(order.IndexOf(go) + 1).LastOrDefault(g =>
+                g.transform is RectTransform rt && rt.stretched && g.GetComponent<UI.Image>() != null && !ScaledAway(g.transform));
+            if (cover != null) return path + " is covered by " + FullPath(cover);
             button.onClick.Invoke();
             return null;
+        }
+
+        static bool ScaledAway(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                if (t.localScale.x == 0 || t.localScale.y == 0) return true;
+            return false;
+        }
+
+        /// <summary>The active objects as they are drawn: the canvases by their sorting order, each in its hierarchy's order.</summary>
+        static List<GameObject> DrawOrder()
+        {
+            var order = new List<GameObject>();
+            void Add(GameObject go)
+            {
+                if (!go.activeSelf) return;
+                order.Add(go);
+                foreach (var child in go.transform.children) Add(child.gameObject);
+            }
+            foreach (var root in Scene.roots.OrderBy(r => r.GetComponent<Canvas>()?.sortingOrder ?? int.MinValue)) Add(root);
+            return order;
         }
 
         static string FullPath(GameObject go)
@@ -142,7 +171,11 @@ namespace UnityEngine
             sb.Append(' ', depth * 2).Append(go.name);
             var p = go.transform.localPosition;
             if (p != Vector3.zero) sb.AppendFormat(" ({0:0.##}, {1:0.##})", p.x, p.y);
-            if (go.transform.localScale == Vector3.zero) sb.Append(" hidden");
+            var scale = go.transform.localScale;
+            if (scale == Vector3.zero) sb.Append(" hidden");
+            else if (scale != Vector3.one) sb.AppendFormat(scale.x == scale.y ? " scale {0:0.###}" : " scale ({0:0.###}, {1:0.###})", scale.x, scale.y);
+            var sprite = go.GetComponent<UI.Image>()?.sprite ?? go.GetComponent<SpriteRenderer>()?.sprite;
+            if (sprite != null) sb.Append(" sprite ").Append(sprite.name);
             var text = go.GetComponent<UI.Text>();
             if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
             var input = go.GetComponent<UI.InputField>();

@@ -121,6 +121,9 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 
+        /// <summary>Anchored to fill its parent, as a window's backdrop is.</summary>
+        internal bool stretched;
+
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPosition.x, localPosition.y); }

@@ -68,6 +68,8 @@ namespace Magnetism.Tests
                     Assert.Equal(90, PlayerModel.Instance.MoneyNum);
                     Assert.Equal(2, ES2.Load<int>(FaceBookManager.REQUSET_SUCCESS_NUM_KEY));
                     Assert.Equal("2 friends joined through your invitations: 40 diamonds for you!", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
+                    game.Click("OKButton");
+                    game.Run(0.6f);
                     game.Click("NightMode");
                     game.Run(1.5f);
                     Assert.Equal("Cid", Marker(101));
@@ -95,6 +97,7 @@ namespace Magnetism.Tests
                     game.Run(0.6f);
                     Assert.Equal("Connection failed. Please try again later.", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
                     Assert.True(game.Find("VisitorButton").GetComponent<Button>().IsInteractable());
+                    Assert.Equal("VisitorButton is covered by WindowCanvas/OKWindow(Clone)/BG", Host.Click("VisitorButton"));
                     Assert.Equal(GameScene.Loading, GameSceneManager.Instance.CurrentScene);
                 }
             }

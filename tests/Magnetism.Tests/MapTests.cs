@@ -54,6 +54,9 @@ namespace Magnetism.Tests
                 Assert.NotNull(game.Find("BuyDiamondCanvas(Clone)"));
                 Assert.Equal(100, PlayerModel.Instance.NewDaySection);
                 Assert.Equal(5, PlayerModel.Instance.MoneyNum);
+                game.Run(1f);
+                game.Click("BuyDiamondCanvas(Clone)/Mask");
+                game.Run(0.6f);
                 PlayerModel.Instance.CurrentHealth = 0;
                 game.Click("Section100");
                 game.Run(0.6f);

@@ -61,6 +61,25 @@ namespace Magnetism.Tests
         }
 
         [Fact]
+        public void TheCanvasesFitTheDesignIntoTheScreen()
+        {
+            foreach (var (size, rate) in new[] { ("640x1136", 1f), ("750x1624", 0.8197f), ("768x1024", 1.3313f) })
+            {
+                System.Environment.SetEnvironmentVariable("SCREEN_SIZE", size);
+                try
+                {
+                    using (var game = new GameRun())
+                    {
+                        game.Run(0.1f);
+                        foreach (var canvas in new[] { "DefaultCanvas", "WindowCanvas", "NativeRoot", "MaskCanvas" })
+                            Assert.Equal(rate, game.Find(canvas).transform.localScale.x, 3);
+                    }
+                }
+                finally { System.Environment.SetEnvironmentVariable("SCREEN_SIZE", null); }
+            }
+        }
+
+        [Fact]
         public void TheLanguageIsTheSystemsOnAFirstRun()
         {
             using (var game = new GameRun("ko_KR"))

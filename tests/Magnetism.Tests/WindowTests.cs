@@ -35,7 +35,7 @@ namespace Magnetism.Tests
             {
                 dir = game.DataDir;
                 game.Click("LanguageButton");
-                game.Click("Korean");
+                Assert.Equal("Korean is covered by MaskCanvas/TouchMask", Host.Click("Korean"));
                 Assert.Equal("en", I2.Loc.LocalizationManager.CurrentLanguageCode);
                 game.Run(1f);
                 game.Click("Korean");

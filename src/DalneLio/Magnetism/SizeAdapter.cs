@@ -24,17 +24,12 @@ namespace DalneLio.Magnetism
         }
 
         /// <summary>
-        /// Computed as DebugManager.TestSize does.
+        /// The factor that fits the design into the screen: the ratio of the screen's shape (width
+        /// over height) to the design's. 1 at 640x1136, less on a narrower screen, more on a wider one.
         /// </summary>
         public static float GetAdaptRate()
         {
-            float h = DesignHeight;
-            float w = DesignWidth;
-            if (h / w > Screen.width / Screen.height)
-            {
-                return Screen.width * w / (Screen.height * h);
-            }
-            return Screen.height * h / (Screen.width * w);
+            return ((float)Screen.width / Screen.height) / (DesignWidth / DesignHeight);
         }
     }
 }
