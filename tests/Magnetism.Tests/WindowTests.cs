@@ -43,6 +43,9 @@ namespace Magnetism.Tests
                 Assert.Equal(ShareSDKManager.SHARE_PLATFORM.FACEBOOK, Tags.Platform);
                 game.Run(1f);
                 Assert.Null(game.Find("LanguageWindow(Clone)"));
+                game.Click("SettingButton");
+                game.Run(1f);
+                Assert.Equal("설정", game.Find("SettingWindow(Clone)/Title").GetComponent<UnityEngine.UI.Text>().text);
             }
             using (var game = new GameRun("en_US", dir))
             {
