@@ -37,6 +37,11 @@ namespace Magnetism.Tests
                 Assert.True(Shown("FingerEffect/301"));
                 Assert.False(Shown("FingerEffect/300"));
                 Assert.False(Shown("BuyButton"));
+                PlayerModel.Instance.DecorationList.Add(101);
+                game.Click("Shop/Tabs/SkinTab");
+                game.Click("Shop/List/101");
+                game.Click("Shop/BuyButton");
+                game.Click("Shop/List/102");
                 game.Click("Shop/CloseButton");
                 game.Run(1f);
                 Assert.Null(game.Find("ShopWindow(Clone)"));
@@ -45,6 +50,9 @@ namespace Magnetism.Tests
             {
                 Assert.Equal(301, PlayerModel.Instance.CurrentFingerFXId);
                 Assert.Equal(30, PlayerModel.Instance.MoneyNum);
+                game.Click("ShopButton");
+                game.Run(1f);
+                Assert.Equal("101_Cube", game.Find("Shop/ClothAndTail/Hero/Skin").GetComponent<SpriteRenderer>().sprite.name);
             }
         }
 

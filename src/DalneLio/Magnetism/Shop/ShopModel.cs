@@ -45,7 +45,7 @@ namespace DalneLio.Magnetism.Shop
 
         public int CurrentSelectedItemId { get; private set; }
         public ItemShopState CurrentSelectedItemState { get; private set; }
-        public int CurrentSelectedSkinItemId { get; private set; }
+        public int CurrentSelectedSkinItemId { get; set; }
         public ShowHeroType CurrentShowHeroType { get; private set; }
         public DecorationItemType CurrentItemListType { get; private set; }
 

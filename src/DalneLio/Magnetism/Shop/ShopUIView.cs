@@ -57,6 +57,8 @@ namespace DalneLio.Magnetism.Shop
         public void Awake()
         {
             PlayerModel.Instance.UpdateStarNum();
+            // The preview starts from the worn skin each time the shop opens.
+            ShopModel.Instance.CurrentSelectedSkinItemId = PlayerModel.Instance.CurrentSkinId;
             // Turned on while the window exists and off again in OnDestroy.
             EasyTouch.SetUICompatibily(true);         
         }
