@@ -19,19 +19,24 @@ namespace Magnetism.Tests
         static Transform Part(string name) { return Host.Find("NativeRoot/Section/" + name + "(Clone)").transform; }
 
         [Fact]
-        public void ASectionIsBuiltFromItsLevelData_AndItsMovingPartsMoveOnceTheGameStarts()
+        public void ASectionIsBuiltFromItsLevelData_ItsMovingPartsMoveOnceTheGameStarts_AndBackLeadsToTheMap()
         {
             using (var game = EnterSection100())
             {
                 Assert.NotNull(game.Find("SectionUICanvas(Clone)"));
                 Assert.Equal(new Vector3(-2, -3, 0), Part("Hero").localPosition);
                 Assert.Equal(5, Part("Hero").Find("Hero").GetComponent<SpriteRenderer>().sortingOrder);
-                Assert.True(BattleController.Instance.IsGameStarted);
                 var block = Part("Block");
                 var before = block.localPosition;
                 game.Run(0.5f);
                 Assert.NotEqual(before, block.localPosition);
                 Assert.Equal(1f, block.localPosition.y, 3);
+                Assert.Contains("TDGAMission.OnBegin([正常模式]地图1关卡01)", System.IO.File.ReadAllLines(System.IO.Path.Combine(game.DataDir, "TalkingData.log")));
+                game.Click("SectionUICanvas(Clone)/BackButton");
+                game.Run(3f);
+                Assert.Equal(GameScene.Menu, GameSceneManager.Instance.CurrentScene);
+                Assert.NotNull(game.Find("UIMap_Day_0(Clone)"));
+                Assert.Null(game.Find("NativeRoot/Section"));
             }
         }
 

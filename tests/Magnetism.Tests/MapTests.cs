@@ -65,10 +65,12 @@ namespace Magnetism.Tests
         }
 
         [Fact]
-        public void TheLastSectionOfAMapLeadsToTheNextMapsFirst()
+        public void TheLastSectionOfAMapLeadsToTheNextMapsFirst_WhereTheNextStartOpens()
         {
+            string dir;
             using (var game = new GameRun().ToMenu())
             {
+                dir = game.DataDir;
                 PlayerModel.Instance.NewDaySection = 114;
                 PlayerModel.Instance.DayStarRecordDic[100] = 3;
                 PlayerModel.Instance.UpdateStarNum();
@@ -82,6 +84,12 @@ namespace Magnetism.Tests
                 game.Run(0.6f);
                 Assert.Equal(200, PlayerModel.Instance.NewDaySection);
                 Assert.Equal(1, PlayerModel.Instance.NewSectionMap);
+            }
+            using (var game = new GameRun("en_US", dir).ToMenu())
+            {
+                Assert.NotNull(game.Find("UIMap_Day_1(Clone)"));
+                Assert.Equal(32, game.Find("MapNames/Map0").GetComponent<Text>().fontSize);
+                Assert.True(game.Find("MapNames/Map1").GetComponent<Text>().fontSize > 32);
             }
         }
 

@@ -115,6 +115,7 @@ namespace DalneLio.Magnetism.Battle
             }
             GameSceneManager.Instance.IsLoadSceneFinish = true;
             BattleController.Instance.StartGame();
+            TalkingDataManager.Instance.TD_SectionBattle(sectionId, TalkingDataManager.BATTLE_PROGRESS.BEGIN, CurrentPlayMode);
         }
     }
 }

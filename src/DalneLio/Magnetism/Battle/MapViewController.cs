@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 namespace DalneLio.Magnetism.Battle
@@ -23,12 +24,15 @@ namespace DalneLio.Magnetism.Battle
         }
 
         /// <summary>
-        /// The map is the last of the menu to load: once it shows, the menu may fade in.
+        /// The map is the last of the menu to load: once it shows, the menu may fade in. The map
+        /// labels listen from their own Start, so the first map is told them a frame later.
         /// </summary>
-        void Start()
+        IEnumerator Start()
         {
             ShowMap(BattleManager.Instance.CurrentMap);
             GameSceneManager.Instance.IsLoadSceneFinish = true;
+            yield return null;
+            SignalManager.EnterMapSignal.Dispatch(CurrentIndex);
         }
 
         void OnDestroy()

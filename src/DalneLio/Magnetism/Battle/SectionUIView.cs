@@ -25,6 +25,14 @@ namespace DalneLio.Magnetism.Battle
             GameTotalManager.Instance.RestartBattleSceneLoadHandler();
         }
 
+        /// <summary>
+        /// Leaves the battle for the menu, whose map shows the map of the section left.
+        /// </summary>
+        public void OnClickBack()
+        {
+            GameSceneManager.Instance.ChangeScene(GameScene.Menu, null, true, true, true);
+        }
+
         public void SetInvincibleButtonState()
         {
             int num = PlayerModel.Instance.InvincibleNum;
