@@ -81,6 +81,63 @@ namespace Magnetism.Tests
             }
         }
 
+        static string Row(string path) { return Host.Find("DailyMissionWindow(Clone)/Missions/" + path)?.GetComponent<UnityEngine.UI.Text>()?.text; }
+
+        [Fact]
+        public void TwoAdsWatchedFinishTheAdsMission_WhoseClaimPaysOnce_AndStaysDoneAfterARestart()
+        {
+            string dir;
+            using (var game = new GameRun().ToMenu())
+            {
+                dir = game.DataDir;
+                Assert.Null(game.Find("MissionButton/Mark"));
+                for (int i = 0; i < 2; i++)
+                {
+                    game.Click("EnergyButton");
+                    game.Run(1f);
+                    game.Click("FreeButton");
+                    game.Run(5f);
+                }
+                Assert.NotNull(game.Find("MissionButton/Mark"));
+                game.Click("MissionButton");
+                game.Run(1f);
+                Assert.Equal("Watch 2 ads", Row("Mission0/Content"));
+                Assert.Equal("2/2", Row("Mission0/Progress"));
+                game.Click("Mission0/ClaimButton");
+                Assert.Equal(60, PlayerModel.Instance.MoneyNum);
+                Assert.Null(game.Find("Mission0/ClaimButton"));
+                Assert.Equal("Done", Row("Mission0/Done"));
+                Assert.Null(game.Find("MissionButton/Mark"));
+            }
+            using (var game = new GameRun("en_US", dir).ToMenu())
+            {
+                Assert.Equal(60, PlayerModel.Instance.MoneyNum);
+                game.Click("MissionButton");
+                game.Run(1f);
+                Assert.Equal("Done", Row("Mission0/Done"));
+                Assert.Null(game.Find("Mission0/ClaimButton"));
+            }
+        }
+
+        [Fact]
+        public void TheShareMissionCountsAShareMadeFromItsRow()
+        {
+            using (var game = new GameRun().ToMenu())
+            {
+                Today(0, 1, 3);
+                game.Click("MissionButton");
+                game.Run(1f);
+                Assert.Equal("Share the game", Row("Mission1/Content"));
+                Assert.Null(game.Find("Mission0/ShareButton"));
+                game.Click("Mission1/ShareButton");
+                Assert.Equal(1, DailyMissionModel.Instance.MissionShowedToday[1]);
+                Assert.Equal("1/1", Row("Mission1/Progress"));
+                Assert.NotNull(game.Find("Mission1/ClaimButton"));
+                Assert.Null(game.Find("Mission1/ShareButton"));
+                Assert.True(System.IO.File.Exists(System.IO.Path.Combine(game.DataDir, "NativeShare.log")));
+            }
+        }
+
         [Fact]
         public void TheRefreshRunsAtOnceOnANewDay_AndElseAtMidnight()
         {

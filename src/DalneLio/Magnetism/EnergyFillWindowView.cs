@@ -123,6 +123,8 @@ namespace DalneLio.Magnetism
                     AdsTotalMgr.Instance.ShowAds(() =>
                     {
                         DailyMissionModel.Instance.AdsLookNum--;
+                        // 0: the watch-ads mission's ID in the mission table.
+                        DailyMissionModel.Instance.ProceedWatchAdds(0);
                         AdsNumText.text = DailyMissionModel.Instance.AdsLookNum.ToString();
 
                         // Health before the refill, so the notice shows the stored difference

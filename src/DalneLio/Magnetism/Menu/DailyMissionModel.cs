@@ -152,6 +152,7 @@ namespace DalneLio.Magnetism.Menu
             ES2.Save(MissionShowedToday, MissionArrKey);
             // Resetting through the property also saves the refilled ad count.
             AdsLookNum = AdsHealthLimit;
+            SignalManager.RefreshMissionSignal.Dispatch();
         }
 
         /// <summary>
@@ -287,6 +288,7 @@ namespace DalneLio.Magnetism.Menu
             {
                 MissionShowedToday[id] = prog;
                 ES2.Save(MissionShowedToday, MissionArrKey);
+                SignalManager.RefreshMissionSignal.Dispatch();
             }
 
         }
@@ -305,6 +307,7 @@ namespace DalneLio.Magnetism.Menu
             // Counts one claim toward mission 3, which only advances if 3 is shown today and not
             // yet claimed.
             Instance.ProceedCompleteAllMission(3);
+            SignalManager.RefreshMissionSignal.Dispatch();
         }
 
         //任务已完成
