@@ -7,7 +7,6 @@ using System.Collections.Generic;
 public class GoogleProductTemplate
 {
     public string SKU { get; set; }
-    public string Title { get; set; }
     public float Price { get; set; }
     public string PriceCurrencyCode { get; set; }
     public string LocalizedPrice { get; set; }
@@ -17,8 +16,6 @@ public class AndroidInventory
 {
     public List<GoogleProductTemplate> Products { get; } = new List<GoogleProductTemplate>();
     internal readonly HashSet<string> purchased = new HashSet<string>();
-
-    public bool IsProductPurchased(string sku) { return purchased.Contains(sku); }
 }
 
 public class BillingResult
@@ -56,7 +53,7 @@ public class AndroidInAppPurchaseManager
     readonly List<string> skus = new List<string>();
 
     public AndroidInventory Inventory { get; } = new AndroidInventory();
-    public bool IsConnected { get; private set; }
+    bool IsConnected;
 
     static AndroidInAppPurchaseManager()
     {
@@ -76,7 +73,7 @@ public class AndroidInAppPurchaseManager
             if (catalog.TryGetValue(sku, out float price))
                 Inventory.Products.Add(new GoogleProductTemplate
                 {
-                    SKU = sku, Title = sku, Price = price, PriceCurrencyCode = "USD",
+                    SKU = sku, Price = price, PriceCurrencyCode = "USD",
                     LocalizedPrice = "$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
                 });
         UnityEngine.Host.NextFrame(() =>

@@ -18,7 +18,6 @@ namespace DG.Tweening.Plugins.Options
     /// <summary>Options of a vector tween; the game only imports this namespace.</summary>
     public struct VectorOptions
     {
-        public bool snapping;
     }
 }
 
@@ -26,11 +25,11 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad, InBack, OutBack }
+    public enum Ease { Linear, OutQuad, InBack, OutBack }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, LocalAxisAdd }
 
     public abstract class Tween
     {
@@ -293,11 +292,6 @@ namespace DG.Tweening
             return Target(DOTween.To(() => g.color.a, a => { var c = g.color; c.a = a; g.color = c; }, endValue, duration), g);
         }
 
-        public static Tweener DOColor(this SpriteRenderer r, Color endValue, float duration)
-        {
-            return Target(DOTween.To(() => r.color, c => r.color = c, endValue, duration), r);
-        }
-
         public static Tweener DOScale(this Transform tr, float endValue, float duration)
         {
             return tr.DOScale(Vector3.one * endValue, duration);
@@ -335,7 +329,7 @@ namespace DG.Tweening
                 return 0f;
             }, share =>
             {
-                if (mode == RotateMode.LocalAxisAdd || mode == RotateMode.WorldAxisAdd) tr.localRotation = start * Quaternion.Euler(endValue * share);
+                if (mode == RotateMode.LocalAxisAdd) tr.localRotation = start * Quaternion.Euler(endValue * share);
                 else tr.localEulerAngles = DOTween.Lerp(startEuler, endValue, share);
             }, 1f, duration, (a, b, s) => a + (b - a) * s);
             t.distance = (a, b) => endValue.magnitude;

@@ -12,9 +12,4 @@ public static class EasyTouch
     {
         uiCompatibility = value;
     }
-
-    public static bool GetUIComptability()
-    {
-        return uiCompatibility;
-    }
 }

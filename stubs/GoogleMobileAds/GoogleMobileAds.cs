@@ -3,7 +3,6 @@ namespace GoogleMobileAds.Api
 {
     public interface IInAppPurchaseResult
     {
-        string ProductId { get; }
         void FinishPurchase();
     }
 
@@ -12,13 +11,5 @@ namespace GoogleMobileAds.Api
         void OnInAppPurchaseFinished(IInAppPurchaseResult result);
         bool IsValidPurchase(string sku);
         string AndroidPublicKey { get; }
-    }
-}
-
-namespace GoogleMobileAds
-{
-    /// <summary>The game only imports this namespace.</summary>
-    public static class GoogleMobileAdsNamespace
-    {
     }
 }

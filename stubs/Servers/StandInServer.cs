@@ -202,7 +202,7 @@ namespace Servers
                         string token = Guid.NewGuid().ToString("N");
                         state.Tokens.Add(token);
                         Save();
-                        Answer(ctx, 200, "{\"token_type\":\"bearer\",\"access_token\":\"" + token + "\",\"expires_in\":43199}");
+                        Answer(ctx, 200, "{\"token_type\":\"bearer\",\"access_token\":\"" + token + "\"}");
                         return;
                     }
             }
@@ -221,9 +221,6 @@ namespace Servers
             {
                 case "/v1/api/story/isstoryuser":
                     Answer(ctx, 200, "{\"isStoryUser\":" + (StoryUser ? "true" : "false") + "}");
-                    return;
-                case "/v1/user/me":
-                    Answer(ctx, 200, "{\"id\":1,\"properties\":{\"nickname\":\"player\"}}");
                     return;
                 case "/v1/user/logout":
                 case "/v1/user/unlink":

@@ -12,8 +12,6 @@ public class SkeletonDataAsset : UnityEngine.Object
 public class SkeletonAnimation : MonoBehaviour
 {
     public SkeletonDataAsset skeletonDataAsset;
-    public string AnimationName;
-    public bool loop;
     public float timeScale = 1f;
 
     [NonSerialized]
@@ -40,9 +38,8 @@ namespace Spine
 {
     public class TrackEntry
     {
-        public string Animation { get; internal set; }
-        public bool Loop { get; internal set; }
-        public float Time { get; internal set; }
+        internal bool loop;
+        internal float time;
         internal int loops;
     }
 
@@ -58,7 +55,7 @@ namespace Spine
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            var entry = new TrackEntry { Animation = animationName, Loop = loop };
+            var entry = new TrackEntry { loop = loop };
             tracks[trackIndex] = entry;
             return entry;
         }
@@ -68,10 +65,10 @@ namespace Spine
             foreach (var pair in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, TrackEntry>>(tracks))
             {
                 var e = pair.Value;
-                e.Time += delta;
-                if (e.Time < AnimationLength * (e.loops + 1)) continue;
+                e.time += delta;
+                if (e.time < AnimationLength * (e.loops + 1)) continue;
                 e.loops++;
-                if (!e.Loop && tracks.TryGetValue(pair.Key, out var current) && current == e) tracks.Remove(pair.Key);
+                if (!e.loop && tracks.TryGetValue(pair.Key, out var current) && current == e) tracks.Remove(pair.Key);
                 Complete?.Invoke(this, pair.Key, e.loops);
             }
         }

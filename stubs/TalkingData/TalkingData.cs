@@ -8,7 +8,7 @@ using UnityEngine;
 
 public enum AccountType
 {
-    ANONYMOUS, REGISTERED, SINA_WEIBO, QQ, QQ_WEIBO, ND91, TYPE1, TYPE2
+    ANONYMOUS
 }
 
 public static class TalkingDataGA

@@ -6,7 +6,7 @@ using System.Collections;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Failed, Finished }
 
     public class ShowOptions
     {
@@ -19,7 +19,6 @@ namespace UnityEngine.Advertisements
         public static bool Ready = true;
         public static bool isInitialized { get; private set; }
         public static bool isShowing { get; private set; }
-        public static int ShownCount { get; private set; }
 
         public static void Initialize(string gameId, bool testMode = false)
         {
@@ -39,7 +38,6 @@ namespace UnityEngine.Advertisements
                 return;
             }
             isShowing = true;
-            ShownCount++;
             var runner = new GameObject("UnityAdsPlayer").AddComponent<AdPlayer>();
             runner.StartCoroutine(runner.Play(options));
         }
@@ -57,7 +55,7 @@ namespace UnityEngine.Advertisements
 
         static Advertisement()
         {
-            Host.OnReset(() => { isShowing = false; isInitialized = false; Ready = true; ShownCount = 0; });
+            Host.OnReset(() => { isShowing = false; isInitialized = false; Ready = true; });
         }
     }
 }

@@ -9,17 +9,17 @@ namespace UnityEngine
 {
     public enum SystemLanguage
     {
-        Chinese, ChineseSimplified, ChineseTraditional, English, Japanese, Korean, Unknown
+        Chinese, ChineseSimplified, ChineseTraditional, English, Japanese, Korean
     }
 
     public enum RuntimePlatform
     {
-        WindowsEditor, Android, IPhonePlayer, LinuxPlayer
+        WindowsEditor, Android
     }
 
     public enum KeyCode
     {
-        None, Escape, Space, Return, A, D, F, Q, S, W
+        Escape, D, F, Q, S, W
     }
 
     public static class Application
@@ -53,7 +53,6 @@ namespace UnityEngine
         public static string productName { get { return "Magnetism"; } }
         public static string bundleIdentifier { get { return "com.taldebex.mrq"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
 
         /// <summary>Writes the screen, blank as there is no renderer, as a PNG in the data folder.</summary>
         public static void CaptureScreenshot(string filename)
@@ -134,12 +133,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) ? int.Parse(v) : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value.ToString()); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue; }
-        public static void SetFloat(string key, float value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static void DeleteKey(string key) { Values.Remove(key); File.WriteAllText(FilePath, JsonMapper.ToJson(values)); }
-        public static void Save() { }
-
-        internal static void Forget() { values = null; }
     }
 
     /// <summary>The engine's log: each line printed as it comes.</summary>
@@ -172,20 +165,14 @@ namespace UnityEngine
         public HeaderAttribute(string header) { }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max) { }
-    }
-
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public RequireComponent(Type type) { m_Type0 = type; }
+        public Type RequiredType;
+        public RequireComponent(Type type) { RequiredType = type; }
     }
 
     /// <summary>There is no renderer: gizmos and the immediate-mode GUI draw nothing.</summary>

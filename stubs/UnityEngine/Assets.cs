@@ -8,7 +8,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24, RGBA32, ARGB32 }
+    public enum TextureFormat { RGB24, RGBA32 }
 
     public class Texture : Object
     {
@@ -100,30 +100,18 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "Sprite" };
+            return new Sprite { name = texture != null ? texture.name : "Sprite" };
         }
     }
 
     public sealed class Font : Object { }
 
-    public sealed class AudioClip : Object
-    {
-        public float length { get { return 1f; } }
-    }
-
-    public sealed class TextAsset : Object
-    {
-        public string text { get; internal set; }
-    }
+    public sealed class AudioClip : Object { }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
     }
 
@@ -137,7 +125,6 @@ namespace UnityEngine
     {
         public bool enableEmission { get; set; } = true;
         public void Play() { }
-        public void Stop() { }
     }
 
     public sealed class Canvas : Behaviour
@@ -151,14 +138,11 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-
         [NonSerialized]
         public readonly List<string> Played = new List<string>();
 
         public void Play()
         {
-            isPlaying = clip != null;
             if (clip != null) Played.Add(clip.name);
         }
 
@@ -166,7 +150,5 @@ namespace UnityEngine
         {
             if (c != null) Played.Add(c.name);
         }
-
-        public void Stop() { isPlaying = false; }
     }
 }

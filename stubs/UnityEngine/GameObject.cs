@@ -26,7 +26,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return tr; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
         {
@@ -51,7 +50,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type);
             Attach(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+                if (req.RequiredType != null && GetComponent(req.RequiredType) == null) AddComponent(req.RequiredType);
             if (activeInHierarchy) Scene.Wake(c);
             return c;
         }

@@ -13,8 +13,6 @@ namespace UnityEngine
         public const float FrameLength = 1f / 60f;
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
@@ -46,10 +44,8 @@ namespace UnityEngine
         {
             if (Quitting) return;
             Time.frameCount++;
-            Time.unscaledDeltaTime = Time.FrameLength;
             Time.deltaTime = Time.FrameLength * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += Time.FrameLength;
             Time.realtimeSinceStartup += Time.FrameLength;
 
             foreach (var answer in answers.ToArray())
@@ -206,7 +202,7 @@ namespace UnityEngine
             WWW.WaitAll();
             ResetHandlers?.Invoke();
             Quitting = false;
-            Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.fixedTime = 0f;
+            Time.time = Time.realtimeSinceStartup = Time.fixedTime = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;
             DG.Tweening.DOTween.timeScale = 1f;

@@ -36,11 +36,6 @@ namespace UnityEngine
             Invokes.Add(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Invokes.Cancel(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Invokes.Cancel(this, methodName);
@@ -189,7 +184,7 @@ namespace UnityEngine
 
         internal static void Cancel(MonoBehaviour target, string method)
         {
-            calls.RemoveAll(c => c.target == (object)target && (method == null || c.method == method));
+            calls.RemoveAll(c => c.target == (object)target && c.method == method);
         }
 
         internal static void Clear()

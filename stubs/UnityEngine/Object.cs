@@ -64,18 +64,6 @@ namespace UnityEngine
             return (T)Prefabs.Instantiate(original, parent);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var copy = (T)Prefabs.Instantiate(original, null);
-            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return copy;
-        }
-
         public static void Destroy(Object obj, float t = 0f)
         {
             if (!Alive(obj)) return;

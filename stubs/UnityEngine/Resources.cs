@@ -37,13 +37,7 @@ namespace UnityEngine
             string name = path.Substring(path.LastIndexOf('/') + 1);
             if (type == typeof(Texture2D)) asset = new Texture2D(BlankSize, BlankSize);
             else if (type == typeof(Sprite)) asset = Sprite.Create(new Texture2D(BlankSize, BlankSize), new Rect(0, 0, BlankSize, BlankSize), new Vector2(0.5f, 0.5f));
-            else if (type == typeof(TextAsset))
-            {
-                string file = Path.Combine(Prefabs.ResourcesFolder, path);
-                asset = File.Exists(file) ? new TextAsset { text = File.ReadAllText(file) } : null;
-            }
             else asset = (Object)Activator.CreateInstance(type);
-            if (asset == null) return null;
             asset.name = name;
             blanks[(path, type)] = asset;
             return asset;

@@ -11,9 +11,6 @@ public class WebViewObject : MonoBehaviour
 
     Callback callback;
 
-    public bool Visible { get; private set; }
-    public string Url { get; private set; }
-
     public void Init(Callback cb)
     {
         callback = cb;
@@ -21,10 +18,7 @@ public class WebViewObject : MonoBehaviour
 
     public void SetMargins(int left, int top, int right, int bottom) { }
 
-    public void SetVisibility(bool visible)
-    {
-        Visible = visible;
-    }
+    public void SetVisibility(bool visible) { }
 
     public void LoadURL(string url)
     {
@@ -49,7 +43,6 @@ public class WebViewObject : MonoBehaviour
         {
             current = "error: " + e.Message;
         }
-        Url = current;
         callback?.Invoke(current);
     }
 }

@@ -168,7 +168,7 @@ namespace Magnetism.Tests
                 game.Click("RestartButton");
                 game.Run(1f);
                 var section = game.Find("NativeRoot/Section").transform;
-                Assert.Equal(new[] { "Hero(Clone)", "Block(Clone)", "MagnetismArea(Clone)" }, section.Cast<Transform>().Select(t => t.name).ToArray());
+                Assert.Equal(new[] { "Hero(Clone)", "Block(Clone)", "MagnetismArea(Clone)" }, Enumerable.Range(0, section.childCount).Select(i => section.GetChild(i).name).ToArray());
                 Assert.Single(Object.FindObjectsOfType<DalneLio.Magnetism.Battle.SectionUIView>());
             }
         }

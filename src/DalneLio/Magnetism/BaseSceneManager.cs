@@ -13,18 +13,12 @@ namespace DalneLio.Magnetism
         public event Action<T> SceneChangedEvent;
 
         public T CurrentScene { get; private set; }
-        public object SceneParam { get; private set; }
         public bool IsLoadSceneFinish { get; set; }
         public float FadeInTime { get; set; }
         public float FadeOutTime { get; set; }
 
-        protected readonly T FirstScene;
-        protected readonly T TransationScene;
-
         protected BaseSceneManager(T firstScene, T transationScene)
         {
-            FirstScene = firstScene;
-            TransationScene = transationScene;
             FadeInTime = 0.5f;
             FadeOutTime = 0.5f;
         }
@@ -45,7 +39,6 @@ namespace DalneLio.Magnetism
             T previousScene = CurrentScene;
             yield return CoroutineUtil.StartMonoCoroutine(LoadNextScene(targetScene, showTransation, isRestart));
             CurrentScene = targetScene;
-            SceneParam = param;
             if (SceneChangedEvent != null)
             {
                 SceneChangedEvent(targetScene);

@@ -13,9 +13,7 @@ namespace DalneLio.Magnetism
         public enum TimeUnit
         {
             Second,
-            Minute,
-            Hour,
-            Day
+            Minute
         }
 
         public event Action EndEvent;
@@ -40,8 +38,6 @@ namespace DalneLio.Magnetism
             switch (unit)
             {
                 case TimeUnit.Minute: return 60f;
-                case TimeUnit.Hour: return 3600f;
-                case TimeUnit.Day: return 86400f;
                 default: return 1f;
             }
         }

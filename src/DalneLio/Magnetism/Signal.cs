@@ -52,26 +52,10 @@ namespace DalneLio.Magnetism
         }
     }
 
+    /// <summary>
+    /// A message with two arguments; only fields of this type are declared so far.
+    /// </summary>
     public class Signal<T1, T2>
     {
-        private readonly List<Action<T1, T2>> listeners = new List<Action<T1, T2>>();
-
-        public void AddListener(Action<T1, T2> listener)
-        {
-            listeners.Add(listener);
-        }
-
-        public void RemoveListener(Action<T1, T2> listener)
-        {
-            listeners.Remove(listener);
-        }
-
-        public void Dispatch(T1 arg1, T2 arg2)
-        {
-            foreach (var listener in listeners.ToArray())
-            {
-                listener(arg1, arg2);
-            }
-        }
     }
 }

@@ -11,17 +11,13 @@ namespace DalneLio.Magnetism
 
         public static ThreeDTouchCtr Instance;
 
-        public bool Is3DTouchEnabled { get; private set; }
-
         void Awake()
         {
             Instance = this;
-            Is3DTouchEnabled = PlayerPrefs.GetInt(Enable3DTouchKey, 0) == 1;
         }
 
         public void Enable3DTouch(bool enable)
         {
-            Is3DTouchEnabled = enable;
             PlayerPrefs.SetInt(Enable3DTouchKey, enable ? 1 : 0);
         }
     }

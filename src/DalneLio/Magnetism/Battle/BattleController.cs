@@ -23,8 +23,6 @@ namespace DalneLio.Magnetism.Battle
 
         public event Action GameStartEvent;
 
-        public bool IsGameStarted { get; private set; }
-
         /// <summary>
         /// Forgets the last battle, with its listeners.
         /// </summary>
@@ -35,7 +33,6 @@ namespace DalneLio.Magnetism.Battle
 
         public void StartGame()
         {
-            IsGameStarted = true;
             if (GameStartEvent != null)
             {
                 GameStartEvent();

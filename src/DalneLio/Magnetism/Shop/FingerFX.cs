@@ -3,7 +3,7 @@ using UnityEngine;
 namespace DalneLio.Magnetism.Shop
 {
     /// <summary>
-    /// A finger effect: it follows the finger in battle; the shop keeps only its look.
+    /// A finger effect's view: it plays its particles. The shop's preview shows a copy without it.
     /// </summary>
     public class FingerFX : MonoBehaviour
     {
