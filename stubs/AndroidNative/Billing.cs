@@ -53,7 +53,7 @@ public class AndroidInAppPurchaseManager
     readonly List<string> skus = new List<string>();
 
     public AndroidInventory Inventory { get; } = new AndroidInventory();
-    bool IsConnected;
+    bool connected;
 
     static AndroidInAppPurchaseManager()
     {
@@ -78,14 +78,14 @@ public class AndroidInAppPurchaseManager
                 });
         UnityEngine.Host.NextFrame(() =>
         {
-            IsConnected = true;
+            connected = true;
             ActionBillingSetupFinished?.Invoke(new BillingResult { isSuccess = true, message = "connected" });
         });
     }
 
     public void purchase(string sku)
     {
-        if (!IsConnected) return;
+        if (!connected) return;
         bool paid = Paid && catalog.ContainsKey(sku);
         UnityEngine.Host.NextFrame(() =>
         {

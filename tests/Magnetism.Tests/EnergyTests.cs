@@ -99,7 +99,7 @@ namespace Magnetism.Tests
             {
                 game.Click("CostButton");
                 game.Run(0.6f);
-                Assert.Equal("Not enough diamonds. Get more?", game.Find("OKCancelWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
+                Assert.Equal("Not enough diamonds. Get more?", game.Notice("OKCancelWindow(Clone)"));
                 game.Click("OKButton");
                 game.Run(1.2f);
                 Assert.Null(game.Find("FillEnergyWindow(Clone)"));

@@ -67,7 +67,7 @@ namespace Magnetism.Tests
                     Assert.Equal("Ann", Marker(100));
                     Assert.Equal(90, PlayerModel.Instance.MoneyNum);
                     Assert.Equal(2, ES2.Load<int>(FaceBookManager.REQUSET_SUCCESS_NUM_KEY));
-                    Assert.Equal("2 friends joined through your invitations: 40 diamonds for you!", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
+                    Assert.Equal("2 friends joined through your invitations: 40 diamonds for you!", game.Notice());
                     game.Click("OKButton");
                     game.Run(0.6f);
                     game.Click("NightMode");
@@ -95,7 +95,7 @@ namespace Magnetism.Tests
                 {
                     game.Click("FacebookButton");
                     game.Run(0.6f);
-                    Assert.Equal("Connection failed. Please try again later.", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
+                    Assert.Equal("Connection failed. Please try again later.", game.Notice());
                     Assert.True(game.Find("VisitorButton").GetComponent<Button>().IsInteractable());
                     Assert.Equal("VisitorButton is covered by WindowCanvas/OKWindow(Clone)/BG", Host.Click("VisitorButton"));
                     Assert.Equal(GameScene.Loading, GameSceneManager.Instance.CurrentScene);

@@ -57,6 +57,12 @@ namespace Magnetism.Tests
 
         public GameObject Find(string path) { return Host.Find(path); }
 
+        /// <summary>The message of the open notice window.</summary>
+        public string Notice(string window = "OKWindow(Clone)")
+        {
+            return Find(window + "/Panel/WindowBG/Content").GetComponent<UnityEngine.UI.Text>().text;
+        }
+
         /// <summary>Starts at the login panel: the logo, then the loading view with its data loaded.</summary>
         public GameRun ToLogin()
         {

@@ -11,8 +11,6 @@ namespace Magnetism.Tests
     {
         static bool Locked(int section) { return Host.Find("Section" + section + "/Lock") != null; }
 
-        static string Notice(string window = "OKWindow(Clone)") { return Host.Find(window + "/Panel/WindowBG/Content").GetComponent<Text>().text; }
-
         [Fact]
         public void ANewPlayerBuysTheNextSection_AndEntersAnOpenOne()
         {
@@ -22,7 +20,7 @@ namespace Magnetism.Tests
                 Assert.True(Locked(101));
                 game.Click("Section101");
                 game.Run(0.6f);
-                Assert.Equal("Unlock this section for 20 diamonds?", Notice("OKCancelWindow(Clone)"));
+                Assert.Equal("Unlock this section for 20 diamonds?", game.Notice("OKCancelWindow(Clone)"));
                 game.Click("OKButton");
                 game.Run(0.6f);
                 Assert.False(Locked(101));
@@ -43,7 +41,7 @@ namespace Magnetism.Tests
             {
                 game.Click("Section102");
                 game.Run(0.6f);
-                Assert.Equal("Clear the sections before this one first.", Notice());
+                Assert.Equal("Clear the sections before this one first.", game.Notice());
                 game.Click("OKButton");
                 game.Run(0.6f);
                 PlayerModel.Instance.MoneyNum = 5;
@@ -157,7 +155,7 @@ namespace Magnetism.Tests
                 game.Click("NextMap");
                 game.Click("Section200");
                 game.Run(0.6f);
-                Assert.Equal("This map opens at 20 stars.", Notice());
+                Assert.Equal("This map opens at 20 stars.", game.Notice());
                 Assert.Equal(114, PlayerModel.Instance.NewDaySection);
             }
         }

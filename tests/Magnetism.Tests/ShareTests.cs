@@ -145,7 +145,7 @@ namespace Magnetism.Tests
                 game.Run(31f);
                 server.Server.HoldStoryAnswers = false;
                 Assert.Equal(Vector3.zero, game.Find("KakaoSharePanel(Clone)").transform.localScale);
-                Assert.Equal("Connection failed. Please try again later.", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
+                Assert.Equal("Connection failed. Please try again later.", game.Notice());
             }
         }
     }

@@ -64,7 +64,7 @@ namespace Magnetism.Tests
                 game.Click("Shop/List/302");
                 game.Click("Shop/BuyButton");
                 game.Run(0.6f);
-                Assert.Equal("Not enough diamonds.", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
+                Assert.Equal("Not enough diamonds.", game.Notice());
                 Assert.DoesNotContain(302, PlayerModel.Instance.DecorationList);
                 game.Click("OKButton");
                 game.Run(0.6f);

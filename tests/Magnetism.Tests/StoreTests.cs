@@ -68,7 +68,7 @@ namespace Magnetism.Tests
                 Assert.False(game.Find("GoodsItem (0)").GetComponent<Button>().IsInteractable());
                 Assert.False(game.Find("BuyDiamondCanvas(Clone)/Mask").GetComponent<Button>().IsInteractable());
                 game.Run(11f);
-                Assert.Equal("Connection failed. Please try again later.", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
+                Assert.Equal("Connection failed. Please try again later.", game.Notice());
                 game.Click("OKButton");
                 game.Run(0.6f);
                 game.Click("BuyDiamondCanvas(Clone)/Mask");
@@ -94,7 +94,7 @@ namespace Magnetism.Tests
                 game.Run(1f);
                 game.Click("BuySkillPointCanvas(Clone)/BuyButton");
                 game.Run(0.6f);
-                Assert.Equal("Not enough diamonds.", game.Find("OKWindow(Clone)/Panel/WindowBG/Content").GetComponent<Text>().text);
+                Assert.Equal("Not enough diamonds.", game.Notice());
                 game.Click("OKButton");
                 game.Run(1.2f);
                 Assert.Null(game.Find("BuySkillPointCanvas(Clone)"));

@@ -17,7 +17,7 @@ namespace Magnetism.Tests
                 bool called = false;
                 DisplayUtil.ShowOKWindow("Notify_Lock_Map", () => called = Host.Find("OKWindow(Clone)").transform.localScale == Vector3.zero, "FillEnergy/Title", 20);
                 game.Run(0.6f);
-                Assert.Equal("This map opens at 20 stars.", Text("OKWindow(Clone)/Panel/WindowBG/Content"));
+                Assert.Equal("This map opens at 20 stars.", game.Notice());
                 Assert.Equal("Energy", Text("OKWindow(Clone)/Panel/WindowBG/Title"));
                 game.Click("OKButton");
                 game.Run(0.4f);
@@ -132,7 +132,7 @@ namespace Magnetism.Tests
             {
                 Host.PressKey(KeyCode.Escape);
                 game.Run(0.6f);
-                Assert.Equal("Quit the game?", Text("OKCancelWindow(Clone)/Panel/WindowBG/Content"));
+                Assert.Equal("Quit the game?", game.Notice("OKCancelWindow(Clone)"));
                 game.Click("CancelButton");
                 game.Run(0.6f);
                 Host.PressKey(KeyCode.Escape);

@@ -44,8 +44,9 @@ namespace DalneLio.Magnetism.Menu
         static void SetButton(Transform button, bool shown, UnityEngine.Events.UnityAction onClick)
         {
             button.gameObject.SetActive(shown);
-            button.GetComponent<Button>().onClick.RemoveAllListeners();
-            button.GetComponent<Button>().onClick.AddListener(onClick);
+            var clicked = button.GetComponent<Button>().onClick;
+            clicked.RemoveAllListeners();
+            clicked.AddListener(onClick);
         }
 
         void Share(int id)
