@@ -181,6 +181,8 @@ public class NotificationController : MonoBehaviour
 	/// </summary>
 	void OnDestroy()
 	{
+		GoogleCloudMessageService.ActionCMDRegistrationResult -= HandleActionCMDRegistrationResult;
+		GoogleCloudMessageService.ActionCouldMessageLoaded -= OnMessageLoaded;
 		OutSceneCloseTalkingData();
 	}
 }

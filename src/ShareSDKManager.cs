@@ -137,9 +137,12 @@ public class ShareSDKManager : MonoBehaviour {
     else {
       switch(Tags.Platform) {
         case SHARE_PLATFORM.NATIVE:
-          Application.CaptureScreenshot(ScreenshotName);
-
-          NativeShare.Share(desctext, subjecttext, imageFullPath, url, OnShareFinish);
+          // The screen is read at the end of the frame, and shared once its file is written.
+          DisplayUtil.GetScreenShot(tex => {
+            File.WriteAllBytes(imageFullPath, tex.EncodeToPNG());
+            Destroy(tex);
+            NativeShare.Share(desctext, subjecttext, imageFullPath, url, OnShareFinish);
+          });
           break;
 
         case SHARE_PLATFORM.FACEBOOK:

@@ -129,7 +129,7 @@ namespace DG.Tweening
             if (!nested && !DOTween.active.Contains(this)) DOTween.active.Add(this);
         }
 
-        public bool IsPlaying() { return playing && !killed && !complete; }
+        public bool IsActive() { return !killed; }
     }
 
     public abstract class Tweener : Tween { }

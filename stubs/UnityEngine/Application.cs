@@ -54,13 +54,6 @@ namespace UnityEngine
         public static string bundleIdentifier { get { return "com.taldebex.mrq"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-        /// <summary>Writes the screen, blank as there is no renderer, as a PNG in the data folder.</summary>
-        public static void CaptureScreenshot(string filename)
-        {
-            var tex = new Texture2D(Screen.width, Screen.height);
-            File.WriteAllBytes(Path.Combine(persistentDataPath, filename), tex.EncodeToPNG());
-        }
-
         public static void Quit()
         {
             Host.Quit();

@@ -21,6 +21,11 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.stopped = true;
+        }
+
         public void StopAllCoroutines()
         {
             Coroutines.StopWhere(c => c.owner == this);

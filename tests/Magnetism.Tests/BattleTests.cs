@@ -90,6 +90,11 @@ namespace Magnetism.Tests
                 var area = (MagnetismAreaData)Part("MagnetismArea").GetComponent<EditorSectionAreaCommonBehavior>().GetAreaData();
                 Assert.Equal(new Vector3(1, -1, 0), area.AreaCommonData.LocalPosition);
                 Assert.Equal(1.5f, area.Radius);
+
+                // Turning the mirror off keeps the block's tilt.
+                Part("Block").GetComponent<EditorCommonDataBehavior>().是否镜像翻转 = false;
+                game.Run(0.02f);
+                Assert.Equal(new Vector3(0, 0, 30), Part("Block").localEulerAngles);
             }
         }
 
@@ -124,6 +129,25 @@ namespace Magnetism.Tests
                 Assert.Equal(0f, exported.Mass);
                 Assert.Equal(0f, exported.Friction);
                 Assert.Equal(0f, exported.LinearData.Speed);
+            }
+        }
+
+        [Fact]
+        public void AOnceOnlyCircleMovesAgainWhenReset()
+        {
+            using (var game = new GameRun(start: false))
+            {
+                var part = new GameObject("Part");
+                part.transform.SetParent(new GameObject("Section").transform, false);
+                part.transform.localPosition = new Vector3(1, 0, 0);
+                var movement = part.AddComponent<SectionMovement>();
+                movement.InitCircleMove(new CircleMovementData { FixedPoint = Vector3.zero, Speed = 360, LoopType = MovementLoopType.Once });
+                BattleController.Instance.StartGame();
+                game.Run(1.5f);
+                var done = part.transform.position;
+                movement.ResetMove();
+                game.Run(0.25f);
+                Assert.NotEqual(done, part.transform.position);
             }
         }
 

@@ -54,6 +54,8 @@ namespace Magnetism.Tests
                 Assert.Equal(1, model.MissionShowedToday[4]);
                 Assert.False(model.MissionShowedToday.ContainsKey(1));
                 Assert.False(model.HasMissionFinished());
+                // Today's missions are kept by their place in the table, whatever their IDs.
+                for (int i = 0; i < model.MissionTemplates.Length; i++) model.MissionTemplates[i].ID = i + 1;
                 model.ProceedCompleteNewSection(100, 2, PlayMode.Day);
                 model.ProceedCompleteNewSection(99, 3, PlayMode.Day);
                 Assert.Equal(0, model.MissionShowedToday[2]);

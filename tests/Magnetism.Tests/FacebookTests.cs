@@ -12,7 +12,7 @@ namespace Magnetism.Tests
 {
     public class FacebookTests
     {
-        const string Account = "{\"id\":\"1001\",\"name\":\"Ann\",\"friends\":[{\"id\":\"2001\",\"name\":\"Bob\"},{\"id\":\"2002\",\"name\":\"Cid\"}],"
+        const string Account = "{\"id\":\"1001\",\"name\":\"Ann\",\"friends\":[{\"id\":\"2003\",\"name\":\"Eve\"},{\"id\":\"2001\",\"name\":\"Bob\"},{\"id\":\"2002\",\"name\":\"Cid\"}],"
             + "\"apprequests\":[{\"id\":\"r1\",\"from\":{\"id\":\"2001\",\"name\":\"Bob\"}},{\"id\":\"r2\",\"from\":{\"id\":\"2002\",\"name\":\"Cid\"}}]}";
 
         /// <summary>The Facebook account of the tests in its scope (none for null), cleared when it ends.</summary>
@@ -55,6 +55,8 @@ namespace Magnetism.Tests
             string dir;
             using (var server = new ServerRun())
             {
+                // Eve's section has no button on the first map; the friends after her are still shown.
+                KnownPlayer(server, "2003", 150, 100);
                 KnownPlayer(server, "2001", 103, 100);
                 KnownPlayer(server, "2002", 105, 101);
                 using (new UseAccount(Account))

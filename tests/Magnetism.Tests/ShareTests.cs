@@ -76,15 +76,15 @@ namespace Magnetism.Tests
                 game.Click("ShareButton");
                 var panel = game.Find("KakaoSharePanel(Clone)").transform;
                 Assert.Equal(Vector3.one, panel.localScale);
-                game.Find("KakaoSharePanel(Clone)/Content/Title").GetComponent<InputField>().text = "My title";
-                game.Find("KakaoSharePanel(Clone)/Content/Description").GetComponent<InputField>().text = "My words";
+                game.Find("KakaoSharePanel(Clone)/Content/Title").GetComponent<InputField>().text = "My \"title\"";
+                game.Find("KakaoSharePanel(Clone)/Content/Description").GetComponent<InputField>().text = "My\nwords \\o/";
                 game.Click("KakaoSharePanel(Clone)/Content/ShareButton");
                 game.Run(0.2f);
                 Assert.True(KakaoSDKMgr.Instance.IsLogined);
                 var post = server.Server.Reports("kakao_link").Single();
                 var link = JsonMapper.ToObject((string)post["link_info"]);
-                Assert.Equal("My title", (string)link["title"]);
-                Assert.Equal("My words", (string)link["description"]);
+                Assert.Equal("My \"title\"", (string)link["title"]);
+                Assert.Equal("My\nwords \\o/", (string)link["description"]);
                 Assert.Equal("성공적인 작업", game.Find("Toast/Message").GetComponent<Text>().text);
                 Assert.Equal(Vector3.zero, panel.localScale);
             }
@@ -109,7 +109,7 @@ namespace Magnetism.Tests
         }
 
         [Fact]
-        public void APlayerWhoIsNoStoryUserIsRefused_AndARefusedTokenFails()
+        public void APlayerWhoIsNoStoryUserIsRefused_AnUnlinkedOneSignsInAgain_AndARefusedTokenFails()
         {
             using (var server = new ServerRun())
             using (var game = KakaoMenu(server))
@@ -124,12 +124,22 @@ namespace Magnetism.Tests
                 server.Server.StoryUser = true;
                 KakaoSDKMgr.Instance.UnLinkApp();
                 game.Run(0.1f);
+                Assert.False(KakaoSDKMgr.Instance.IsLogined);
                 int posts = server.Server.Reports("kakao_link").Count;
                 game.Click("ShareButton");
                 game.Click("KakaoSharePanel(Clone)/Content/ShareButton");
                 game.Run(0.2f);
-                Assert.Equal(posts, server.Server.Reports("kakao_link").Count);
-                Assert.Equal("작업이 실패", game.Find("Toast/Message").GetComponent<Text>().text);
+                Assert.Equal(posts + 1, server.Server.Reports("kakao_link").Count);
+                Assert.Equal("성공적인 작업", game.Find("Toast/Message").GetComponent<Text>().text);
+
+                // A server that never issued the token refuses it.
+                using (new ServerRun())
+                {
+                    game.Click("ShareButton");
+                    game.Click("KakaoSharePanel(Clone)/Content/ShareButton");
+                    game.Run(0.2f);
+                    Assert.Equal("작업이 실패", game.Find("Toast/Message").GetComponent<Text>().text);
+                }
             }
         }
 

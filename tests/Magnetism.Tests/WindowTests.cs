@@ -80,6 +80,9 @@ namespace Magnetism.Tests
         {
             using (var game = new GameRun().ToMenu())
             {
+                // A second mask removes itself and leaves the first in charge.
+                new GameObject("SecondMask").AddComponent<TouchMask>();
+                game.Run(0.02f);
                 var window = DisplayUtil.OpenWindow(Resources.Load<GameObject>("Window/OKWindow"));
                 game.Run(0.45f);
                 Assert.NotNull(game.Find("MaskCanvas/TouchMask"));

@@ -54,7 +54,7 @@ namespace DalneLio.Magnetism
             float h = 1136;
             float w = 640;
             float rate = 1.0f;
-            if (h / w > Screen.width / Screen.height)
+            if (h / w > (float)Screen.width / Screen.height)
             {
                 rate = Screen.width * w / (Screen.height * h);
                 AppendMsg("width base");

@@ -128,7 +128,7 @@ namespace DalneLio.Magnetism
             {
                 int target = 是否镜像翻转 ? 180 : 0;
                 Quaternion qua = transform.localRotation;
-                qua.eulerAngles = new Vector3(transform.localRotation.x, target, transform.localRotation.z);
+                qua.eulerAngles = new Vector3(transform.localEulerAngles.x, target, transform.localEulerAngles.z);
                 transform.localRotation = qua;
                 IsMirro = 是否镜像翻转;
             }

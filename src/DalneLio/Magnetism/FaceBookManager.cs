@@ -330,6 +330,10 @@ namespace DalneLio.Magnetism
             {
                 HandleResult(sender, success =>
                 {
+                    if (!success)
+                    {
+                        return;
+                    }
                     try
                     {
                         JsonData jd = JsonMapper.ToObject(sender.RawResult);

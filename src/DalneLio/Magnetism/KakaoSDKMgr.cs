@@ -60,6 +60,7 @@ namespace DalneLio.Magnetism {
         Texture2D texture;
 
         Sprite originSprite;
+        Coroutine outTimeCheck;
 
         Dictionary<string, string> tokenAuthrizeHeader = new Dictionary<string, string>();
         Selectable[] arrayOfInputAndButton;
@@ -127,7 +128,7 @@ namespace DalneLio.Magnetism {
                 case SHARE_TYPE.SCREENSHOT: ShareScreenShot() ; break;
             }
 
-            StartCoroutine( CoCheckRequestOutTime() );
+            outTimeCheck = StartCoroutine( CoCheckRequestOutTime() );
         }
 
         /// <summary>
@@ -151,9 +152,12 @@ namespace DalneLio.Magnetism {
             // Scale zero marks the panel as hidden; Update and KakaoShare rely on this.
             transform.localScale = Vector3.zero;
 
-            // The screenshot texture is created by this component and destroyed here, so a new
-            // capture is needed per share.
+            // The screenshot texture and its sprite are created by this component and destroyed
+            // here, so a new capture is needed per share.
             if( texture != null ){
+                if( reviewImg.sprite != originSprite ){
+                    Destroy(reviewImg.sprite);
+                }
                 Destroy(texture);
                 texture = null;
             }
@@ -294,8 +298,11 @@ namespace DalneLio.Magnetism {
                         actionAfterSuccessLogin = null;
                     }
 
-                    // Resumes the share that CanIShare held back for sign-in; this also starts a
-                    // fresh timeout.
+                    // Resumes the share that CanIShare held back for sign-in; its first timeout
+                    // is stopped, as the restart starts a fresh one.
+                    if( outTimeCheck != null ){
+                        StopCoroutine( outTimeCheck );
+                    }
                     OnClickShareButton();
 
                     EnableButtonAndIpnut( true );
@@ -398,14 +405,14 @@ namespace DalneLio.Magnetism {
             }
 
             // Builds the JSON object sent as the link_info form field; image is a one-element
-            // array.
+            // array, and the typed title and description are escaped as JSON strings.
             string link_info = "{";
             link_info += "\"url\":\"" + ourSahreContentWeb_url + "\",";
             link_info += "\"requested_url\":\"" + ourSahreContentWeb_url + "\",";
             link_info += "\"host\":\"www.dalnelio.com\",";
-            link_info += "\"title\":\"" + titleInput.text + "\",";
+            link_info += "\"title\":" + new JsonData(titleInput.text).ToJson() + ",";
             link_info += "\"image\":[\"" + ourShareContentImg_url + "\"],";
-            link_info += "\"description\":\"" + descriptionInput.text + "\",";
+            link_info += "\"description\":" + new JsonData(descriptionInput.text).ToJson() + ",";
             link_info += "\"section\":\"" + "" + "\",";
             link_info += "\"type\":\"website\"";
             link_info += "}";
@@ -445,6 +452,7 @@ namespace DalneLio.Magnetism {
             }
             StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(logout_url,tokenAuthrizeHeader,null,(string result)=> {
             }));
+            IsLogined = false;
         }
 
         public void UnLinkApp() {
@@ -453,6 +461,7 @@ namespace DalneLio.Magnetism {
             }
             StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(unLink_url, tokenAuthrizeHeader, null, (string result) => {
             }));
+            IsLogined = false;
         }
     }
 }

@@ -208,7 +208,7 @@ namespace DalneLio.Magnetism{
 				}
 
 				if (section ==null || section.GetComponentInChildren<FriendItemView>() != null)
-					return;
+					continue;
 				
 				// Items are reused per player ID, so each friend gets at most one instance of the
 				// prefab.
@@ -341,7 +341,7 @@ namespace DalneLio.Magnetism{
 			public override string ToString ()
 			{
 				string result = "{";
-				result += string.Format("\"name\":\"{0}\",",Name);
+				result += string.Format("\"name\":{0},",new JsonData(Name).ToJson());
 				// Sections are written as quoted strings. GetPlayerInfo reads them back through
 				// ToString and int.Parse, so both quoted and bare numbers parse.
 				result += string.Format("\"daysection\":\"{0}\",",DaySection);

@@ -70,7 +70,7 @@ namespace DalneLio.Magnetism {
                     break;
             }
             eventName += "地图" + (sectionID / 100) + "关卡" + ((sectionID % 100) + 1).ToString("00");
-            CountBuyPeople(sectionID, eventName, progress);
+            CountBuyPeople(sectionID, eventName, progress, mode);
             switch (progress)
             {
                 case BATTLE_PROGRESS.BEGIN:

@@ -37,7 +37,8 @@ namespace DalneLio.Magnetism
 
         void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+                Instance = null;
         }
     }
 

@@ -42,9 +42,9 @@ namespace DalneLio.Magnetism.Battle
         {
             if (CurMapId == MapId)
             {
-                // Moves a quarter of the remaining distance each frame and truncates to int.
-                // Example: 32 + 0.25 × 10 = 34.5, so 34.
-                GetComponent<Text>().fontSize = (int)Mathf.Lerp(GetComponent<Text>().fontSize, TEXT_SIZE_MAX, TEXT_SIZE_SPEED);
+                // Moves a quarter of the remaining distance each frame and rounds up, so the last
+                // step reaches 42. Example: 32 + 0.25 × 10 = 34.5, so 35.
+                GetComponent<Text>().fontSize = Mathf.CeilToInt(Mathf.Lerp(GetComponent<Text>().fontSize, TEXT_SIZE_MAX, TEXT_SIZE_SPEED));
             }
             else
             {

@@ -81,7 +81,8 @@ namespace DalneLio.Magnetism.Battle
                 //使赛道直接绕定点（空物体）旋转
                 sectionTweener = rotateRoot
                     .DOLocalRotate((circleData.Value.IsClockwise ? Vector3.back : Vector3.forward) * 360, circleData.Value.Speed, RotateMode.LocalAxisAdd)
-                    .SetSpeedBased();   //(普通)速度模式，使得相等的速度下所有的Tween持续时间一致
+                    .SetSpeedBased()    //(普通)速度模式，使得相等的速度下所有的Tween持续时间一致
+                    .SetAutoKill(false);//(普通)禁止完成后被自动清理
                 switch (circleData.Value.LoopType)
                 {                   //(普通)循环次数
                     case MovementLoopType.Restart:
@@ -96,9 +97,9 @@ namespace DalneLio.Magnetism.Battle
 
         void OnDestroy()
         {
-            if (sectionTweener != null && sectionTweener.IsPlaying())
+            if (sectionTweener != null && sectionTweener.IsActive())
             {
-                sectionTweener.Kill();//(普通)如果Tween正在运行，杀掉Tween。autoKillOnComplete值决定关闭或者清理Tween
+                sectionTweener.Kill();//(普通)如果Tween还没被杀掉（运行、暂停或已完成），杀掉Tween
             }
             // Unsubscribe so the controller stops calling into a destroyed object.
             BattleController.Instance.GameStartEvent -= OnGameStart;

@@ -125,7 +125,7 @@ namespace DalneLio.Magnetism.Menu
 
         /// <summary>
         /// 今日显示的任务
-        /// KEY : 任务表里任务的ID
+        /// KEY : 任务表里任务的位置
         /// </summary>
         public Dictionary<int, int> MissionShowedToday { set; get; }
 
@@ -240,14 +240,14 @@ namespace DalneLio.Magnetism.Menu
             Array.ForEach(MissionTemplates, (sender) =>
             {
                 int missionProg;
-                // Looks up by sender.ID while the map is keyed by template index, so this only
-                // matches when a template's ID equals its position. MissionParams[2] is the exact
-                // star count required, not a minimum.
-                if (MissionShowedToday.TryGetValue(sender.ID, out missionProg) && sender.MissionType == type && star.Equals(sender.MissionParams[2]) && missionProg != MissionDoneFlag)
+                // The map is keyed by template index, not by sender.ID. MissionParams[2] is the
+                // exact star count required, not a minimum.
+                int index = Array.IndexOf(MissionTemplates, sender);
+                if (MissionShowedToday.TryGetValue(index, out missionProg) && sender.MissionType == type && star.Equals(sender.MissionParams[2]) && missionProg != MissionDoneFlag)
                 {
                     // The pre-increment raises the local copy before it is written back, adding
                     // exactly one.
-                    UpdateMissionProgressTo(sender.ID, ++missionProg);
+                    UpdateMissionProgressTo(index, ++missionProg);
 
                 }
             });

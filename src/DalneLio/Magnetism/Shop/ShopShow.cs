@@ -54,9 +54,10 @@ namespace DalneLio.Magnetism.Shop
             SelectedItem(PlayerModel.Instance.CurrentClothingId);
             SelectedItem(PlayerModel.Instance.CurrentSkinId);
             SelectedItem(PlayerModel.Instance.CurrentFingerFXId);
-            // Sets the hero and eye assets for the current hero type and starts an idle eye
-            // animation.
+            // Sets the hero and eye assets for the current hero type, subscribes the completion
+            // handler once and starts an idle eye animation.
             ChangeShowHeroType(ShopModel.Instance.CurrentShowHeroType);
+            Eye.state.Complete -= OnAnimationComplete;
             Eye.state.Complete += OnAnimationComplete;
 
             if (!hasDied)
