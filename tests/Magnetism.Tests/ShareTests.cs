@@ -108,6 +108,15 @@ namespace Magnetism.Tests
             }
         }
 
+        /// <summary>Opens the map's Kakao share and sends it as it is; the toast that follows.</summary>
+        static string ShareLink(GameRun game)
+        {
+            game.Click("ShareButton");
+            game.Click("KakaoSharePanel(Clone)/Content/ShareButton");
+            game.Run(0.2f);
+            return game.Find("Toast/Message").GetComponent<Text>().text;
+        }
+
         [Fact]
         public void APlayerWhoIsNoStoryUserIsRefused_AnUnlinkedOneSignsInAgain_AndARefusedTokenFails()
         {
@@ -115,10 +124,7 @@ namespace Magnetism.Tests
             using (var game = KakaoMenu(server))
             {
                 server.Server.StoryUser = false;
-                game.Click("ShareButton");
-                game.Click("KakaoSharePanel(Clone)/Content/ShareButton");
-                game.Run(0.2f);
-                Assert.Equal("작업이 실패", game.Find("Toast/Message").GetComponent<Text>().text);
+                Assert.Equal("작업이 실패", ShareLink(game));
                 Assert.Equal(Vector3.zero, game.Find("KakaoSharePanel(Clone)").transform.localScale);
 
                 server.Server.StoryUser = true;
@@ -126,20 +132,12 @@ namespace Magnetism.Tests
                 game.Run(0.1f);
                 Assert.False(KakaoSDKMgr.Instance.IsLogined);
                 int posts = server.Server.Reports("kakao_link").Count;
-                game.Click("ShareButton");
-                game.Click("KakaoSharePanel(Clone)/Content/ShareButton");
-                game.Run(0.2f);
+                Assert.Equal("성공적인 작업", ShareLink(game));
                 Assert.Equal(posts + 1, server.Server.Reports("kakao_link").Count);
-                Assert.Equal("성공적인 작업", game.Find("Toast/Message").GetComponent<Text>().text);
 
                 // A server that never issued the token refuses it.
                 using (new ServerRun())
-                {
-                    game.Click("ShareButton");
-                    game.Click("KakaoSharePanel(Clone)/Content/ShareButton");
-                    game.Run(0.2f);
-                    Assert.Equal("작업이 실패", game.Find("Toast/Message").GetComponent<Text>().text);
-                }
+                    Assert.Equal("작업이 실패", ShareLink(game));
             }
         }
 
