@@ -56,7 +56,6 @@ namespace Facebook.Unity
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
-        public static bool IsFBLoggedIn { get { return IsLoggedIn; } }
 
         static void Log(string line)
         {

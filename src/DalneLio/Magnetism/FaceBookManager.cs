@@ -31,7 +31,7 @@ namespace DalneLio.Magnetism
 		public bool MyIsLoggedIn { get; set; }
 
 		public bool FBSDKIsLoggedIn {
-			get { return FB.IsInitialized && FB.IsFBLoggedIn; }
+			get { return FB.IsInitialized && FB.IsLoggedIn; }
 		}
 
 		private System.Action<bool> afterLogin;
@@ -48,7 +48,7 @@ namespace DalneLio.Magnetism
 					afterLogin(true);
 					afterLogin = null;
 				}
-			} else if (FB.IsInitialized && !FB.IsFBLoggedIn) {
+			} else if (FB.IsInitialized && !FB.IsLoggedIn) {
 				FB.LogInWithReadPermissions(new List<string>() {
 					"public_profile",
 					"user_friends"
