@@ -131,7 +131,7 @@ public class NotificationController : MonoBehaviour
 	string GetTDIDByBundleIdentifier()
 	{
 		switch (Application.bundleIdentifier) {
-		case "com.taldebex.mrq":
+		case Tags.BId_taldebex_mrq:
 			return "YOUR_TALKINGDATA_APP_ID";
 		case "com.taldebex.mrq.TW":
 			return "YOUR_TALKINGDATA_APP_ID_TW";
@@ -149,8 +149,8 @@ public class NotificationController : MonoBehaviour
 			return "YOUR_TALKINGDATA_APP_ID_TH";
 		case "com.taldebex.mrq.JP":
 			return "YOUR_TALKINGDATA_APP_ID_JP";
-		case "com.zenvovex.amazing":
-		case "com.zenvovex.mrq":
+		case Tags.Bid_zenvovex_amazing:
+		case Tags.BId_zenvovex_mrq:
 		default:
 			return "YOUR_TALKINGDATA_APP_ID_DEFAULT";
 		}

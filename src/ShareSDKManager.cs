@@ -201,7 +201,7 @@ public class ShareSDKManager : MonoBehaviour {
   void SwitchLanguage() {
     // Each language's array needs at least five entries, indexed by the Condition cases below.
     cur_contentS = LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_contentS, LanguageHandler.en_contentS, LanguageHandler.ja_contentS, LanguageHandler.ko_contentS, LanguageHandler.tw_contentS);
-    cur_shareTittle = LocalizationManager.GetCurrentLanguageOfText("好游戏推荐", "Funny game!", "面白いゲームオススメ", "좋은 게임 추천!", "好遊戲推薦嘍！");
+    cur_shareTittle = LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTittle, LanguageHandler.en_ShareTittle, LanguageHandler.ja_ShareTittle, LanguageHandler.ko_ShareTittle, LanguageHandler.tw_ShareTittle);
 
     switch(Condition) {
       case SHARE_CONDITION.NORMAL_BATTLE_WIN:

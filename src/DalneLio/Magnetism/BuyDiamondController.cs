@@ -412,7 +412,7 @@ namespace DalneLio.Magnetism
             {
                 // A time scale of exactly 0.00001 is treated as paused and scaled back, e.g.
                 // 0.0000002 / 0.00001 = 0.02 s, so the timeout counts in real seconds.
-                deltaTime = Time.timeScale == 0.00001f ? Time.deltaTime / 0.00001f : Time.deltaTime;
+                deltaTime = Time.timeScale == Tags.PauseTimeScale ? Time.deltaTime / Tags.PauseTimeScale : Time.deltaTime;
                 
                 if (checkTimer > 0)
                 {

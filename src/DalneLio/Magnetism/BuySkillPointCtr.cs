@@ -49,7 +49,7 @@ namespace DalneLio.Magnetism
             else
             {
                 PlayerModel.Instance.MoneyNum -= CostDiamond;
-                PlayerModel.Instance.InvincibleNum += 1;
+                PlayerModel.Instance.InvincibleNum += GetSkillPoint;
                 PlayerModel.Instance.SavePlayerModel();
 
                 if (GameSceneManager.Instance.CurrentScene == GameScene.Battle)

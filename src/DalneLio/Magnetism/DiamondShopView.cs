@@ -62,7 +62,7 @@ namespace DalneLio.Magnetism
             {
                 // A tiny non-zero scale all but pauses battle while still letting time advance;
                 // CloseWindow restores 1.
-                Time.timeScale = 0.00001f;
+                Time.timeScale = Tags.PauseTimeScale;
                 LoadingWait.Instance.ResetTimescale();
             }
         }

@@ -245,7 +245,7 @@ namespace DalneLio.Magnetism
 
         public void RequestFilterNone()
         {
-            string string_to_display = I2.Loc.LocalizationManager.GetCurrentLanguageOfText("好游戏推荐", "Funny game!", "面白いゲームオススメ", "좋은 게임 추천!", "好遊戲推薦嘍！");
+            string string_to_display = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTittle, LanguageHandler.en_ShareTittle, LanguageHandler.ja_ShareTittle, LanguageHandler.ko_ShareTittle, LanguageHandler.tw_ShareTittle);
             FacebookDelegate<IAppRequestResult> fbRecDelegate = sender =>
             {
                 HandleResult(sender, success =>
@@ -270,7 +270,7 @@ namespace DalneLio.Magnetism
 
             List<object> filters = new List<object>();
             filters.Add("app_users");
-            string string_to_display = I2.Loc.LocalizationManager.GetCurrentLanguageOfText("好游戏推荐", "Funny game!", "面白いゲームオススメ", "좋은 게임 추천!", "好遊戲推薦嘍！");
+            string string_to_display = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTittle, LanguageHandler.en_ShareTittle, LanguageHandler.ja_ShareTittle, LanguageHandler.ko_ShareTittle, LanguageHandler.tw_ShareTittle);
             FB.AppRequest(
                 string_to_display,
                 null,
@@ -294,7 +294,7 @@ namespace DalneLio.Magnetism
 
             List<object> filters = new List<object>();
             filters.Add("app_non_users");
-            string string_to_display = I2.Loc.LocalizationManager.GetCurrentLanguageOfText("好游戏推荐", "Funny game!", "面白いゲームオススメ", "좋은 게임 추천!", "好遊戲推薦嘍！");
+            string string_to_display = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTittle, LanguageHandler.en_ShareTittle, LanguageHandler.ja_ShareTittle, LanguageHandler.ko_ShareTittle, LanguageHandler.tw_ShareTittle);
             FB.AppRequest(
                 string_to_display,
                 null,
@@ -390,7 +390,7 @@ namespace DalneLio.Magnetism
             _successInviteNum = int.Parse(s);
             DebugManager.Instance.AppendMsg("Connect success, and result is " + _successInviteNum);
             PlayerModel.Instance.MoneyNum +=
-                20 * _successInviteNum;
+                Tags.APP_REQUEST_REWARD * _successInviteNum;
             PlayerModel.Instance.SavePlayerModel();
             if (_successInviteNum > 0)
             {
@@ -418,7 +418,7 @@ namespace DalneLio.Magnetism
                 yield return null;
             }
             DisplayUtil.ShowOKWindow("Window/AppRequestSuccess", null, null, _successInviteNum,
-                                                          20 * _successInviteNum);
+                                                          Tags.APP_REQUEST_REWARD * _successInviteNum);
 
         }
 

@@ -198,7 +198,7 @@ namespace DalneLio.Magnetism {
                 if(msg.Contains(authorizeErrorString)){
                     isLoaded = false;
                     OnClickCloseButton();
-                    ToastView.Instance.ShowToast("작업이 실패");
+                    ToastView.Instance.ShowToast(LanguageHandler.operationFailed);
                     return;
                 }
 
@@ -344,7 +344,7 @@ namespace DalneLio.Magnetism {
 					if (isStoryUser.Contains("false") || isStoryUser.Contains(false.ToString())) {
                         canShare = false;
 						OnClickCloseButton();
-						ToastView.Instance.ShowToast("작업이 실패");
+						ToastView.Instance.ShowToast(LanguageHandler.operationFailed);
 					}
 				}, tokenAuthrizeHeader));
 			}
@@ -382,12 +382,12 @@ namespace DalneLio.Magnetism {
                         if( shareResult != null ){
                             shareResult( true );
                         }
-                        ToastView.Instance.ShowToast("성공적인 작업");
+                        ToastView.Instance.ShowToast(LanguageHandler.operationSuccess);
                     } else {
                         if( shareResult != null ){
                             shareResult( false );
                         }
-                        ToastView.Instance.ShowToast("작업이 실패");
+                        ToastView.Instance.ShowToast(LanguageHandler.operationFailed);
                     }
                     CompleteShare();
                 }));
@@ -425,12 +425,12 @@ namespace DalneLio.Magnetism {
                     if( shareResult != null ){
                         shareResult( true );
                     }
-                    ToastView.Instance.ShowToast("성공적인 작업");
+                    ToastView.Instance.ShowToast(LanguageHandler.operationSuccess);
                 } else {
                     if( shareResult != null ){
                         shareResult( false );
                     }
-                    ToastView.Instance.ShowToast("작업이 실패");
+                    ToastView.Instance.ShowToast(LanguageHandler.operationFailed);
                 }
                 CompleteShare();
             }));

@@ -131,7 +131,7 @@ namespace DalneLio.Magnetism{
 					LoginFacebook ();
 					return;
 				}
-				loginPanelTweener = loginPanelImg.DOFade (DisplayUtil.MaskBgColor.a, 0.15f)
+				loginPanelTweener = loginPanelImg.DOFade (DisplayUtil.MaskBgColor.a, DisplayUtil.WINDOW_BG_ANIMATION_TIME)
 					.OnComplete (() => {
 					// 弹出登陆窗口动画
 					visitorTweener = visitorRt.DOScale (loginButtonTargetSize, 0.5f)

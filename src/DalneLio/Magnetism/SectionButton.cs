@@ -149,7 +149,7 @@ namespace DalneLio.Magnetism
             // time.
             if (SectionID > nextSection)
             {
-                DisplayUtil.ShowOKWindow("Notify_Lock_Scetion", null);
+                DisplayUtil.ShowOKWindow(DisplayUtil.Notify_Lock_Scetion, null);
             }
             else if (SectionID == nextSection)
             {
@@ -158,11 +158,11 @@ namespace DalneLio.Magnetism
                 // diamond shop instead of buying.
                 if (PlayerModel.Instance.MoneyNum < cost)
                 {
-                    DisplayUtil.ShowOKCancelWindow("Notify_Consumption_Scetion", () => { DisplayUtil.ShowDiamondShopWindow(null); }, null, null, cost);
+                    DisplayUtil.ShowOKCancelWindow(DisplayUtil.Notify_Consumption_Scetion, () => { DisplayUtil.ShowDiamondShopWindow(null); }, null, null, cost);
                 }
                 else
                 {
-                    DisplayUtil.ShowOKCancelWindow("Notify_Consumption_Scetion", () => { BuySection(mode); }, null, null, cost);
+                    DisplayUtil.ShowOKCancelWindow(DisplayUtil.Notify_Consumption_Scetion, () => { BuySection(mode); }, null, null, cost);
                 }
             }
             else if (PlayerModel.Instance.CurrentHealth > 0)

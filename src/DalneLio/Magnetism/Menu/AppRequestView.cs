@@ -63,9 +63,9 @@ namespace DalneLio.Magnetism.Menu
         {
             int num = 0;
             // Shows zero until a successful request count has been saved.
-            if (ES2.Exists("REQUSETSUCCESSNUMKEY"))
+            if (ES2.Exists(FaceBookManager.REQUSET_SUCCESS_NUM_KEY))
             {
-                int readValue = ES2.Load<int>("REQUSETSUCCESSNUMKEY");
+                int readValue = ES2.Load<int>(FaceBookManager.REQUSET_SUCCESS_NUM_KEY);
                 num = readValue;
             }
             _requestNumText.text = num.ToString();
