@@ -130,7 +130,7 @@ public class LanguageHandler : MonoBehaviour {
 	void ResetImage()
 	{
 		var image = GetComponent<Image> ();
-		var targetSprite = (Sprite)null;
+		Sprite targetSprite = null;
 		switch (GetCurrentLanguageString()) {
 		case "zh-CN":
 			targetSprite = _spriteResources.ChineseSimplefy;
@@ -158,7 +158,7 @@ public class LanguageHandler : MonoBehaviour {
 	void ResetSkeletonAnim ()
 	{
 		var skeletonAnimation = GetComponent<SkeletonAnimation> ();
-		var targetAsset = (SkeletonDataAsset)null;
+		SkeletonDataAsset targetAsset = null;
 		switch (GetCurrentLanguageString()) {
 		case "zh-CN":
 			targetAsset = _skeletonResources.ChineseSimplefy;

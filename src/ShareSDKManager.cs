@@ -45,13 +45,13 @@ public class ShareSDKManager : MonoBehaviour {
   /// Holds the sprite the button had in the editor so the NATIVE icon can be restored after a
   /// FACEBOOK swap.
   /// </summary>
-  private Sprite _shareLativeImgSprite;
+  private Sprite _shareNativeImgSprite;
 
   void Awake() {
     Instance = this;
 
     if(shareButtonImg != null) {
-      _shareLativeImgSprite = shareButtonImg.sprite;
+      _shareNativeImgSprite = shareButtonImg.sprite;
     }
   }
 
@@ -79,8 +79,8 @@ public class ShareSDKManager : MonoBehaviour {
     yield return null;
     switch(Tags.Platform) {
       case SHARE_PLATFORM.NATIVE:
-        if(shareButtonImg != null && _shareLativeImgSprite != null) {
-          shareButtonImg.sprite = _shareLativeImgSprite;
+        if(shareButtonImg != null && _shareNativeImgSprite != null) {
+          shareButtonImg.sprite = _shareNativeImgSprite;
         }
 
         break;

@@ -337,7 +337,7 @@ namespace DalneLio.Magnetism
             if (GameSceneManager.Instance.CurrentScene == GameScene.Battle)
             {
                 HeroSkillCtr.Instance.sectionUI.SetInvincibleButtonState();
-                DiamondShopView view = base.gameObject.GetComponentInChildren<DiamondShopView>();
+                DiamondShopView view = gameObject.GetComponentInChildren<DiamondShopView>();
                 view.CloseWindow();
             }
 

@@ -57,7 +57,7 @@ namespace DalneLio.Magnetism
                     // Refreshes the invincibility button in battle; the window is then closed here
                     // and again by CloseTotalWindow.
                     HeroSkillCtr.Instance.sectionUI.SetInvincibleButtonState();
-                    DiamondShopView view = base.gameObject.GetComponentInChildren<DiamondShopView>();
+                    DiamondShopView view = gameObject.GetComponentInChildren<DiamondShopView>();
                     view.CloseWindow();
                 }
 
@@ -67,7 +67,7 @@ namespace DalneLio.Magnetism
 
         void CloseTotalWindow()
         {
-            base.GetComponentInChildren<DiamondShopView>().CloseWindow();
+            GetComponentInChildren<DiamondShopView>().CloseWindow();
         }
 
         #endregion

@@ -2,7 +2,6 @@ using SRF;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using UnityEngine;
 
 namespace DalneLio.Magnetism
@@ -182,7 +181,6 @@ namespace DalneLio.Magnetism
         /// Holds the form field names. They are null until Init runs, and adding a null key to the
         /// Dictionary throws.
         /// </summary>
-        [StructLayout(LayoutKind.Sequential, Size = 1)]
         public struct Field
         {
             public string act { get; set; }

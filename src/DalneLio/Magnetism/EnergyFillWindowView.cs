@@ -129,7 +129,7 @@ namespace DalneLio.Magnetism
 
                         // Health before the refill, so the notice shows the stored difference
                         // rather than AdsHealthPayback itself.
-                        int deltaValue = PlayerModel.Instance.CurrentHealth;
+                        int healthBefore = PlayerModel.Instance.CurrentHealth;
 
                         PlayerModel.Instance.CurrentHealth += DailyMissionModel.Instance.AdsHealthPayback;
 
@@ -141,7 +141,7 @@ namespace DalneLio.Magnetism
 
                         PlayFillOKAnimAndSoundAndCloseWindow();
 
-                        DisplayUtil.ShowAutoKillWindow("Notify_FillEnergy_Ads", null, "FillEnergy/Title", (PlayerModel.Instance.CurrentHealth - deltaValue));
+                        DisplayUtil.ShowAutoKillWindow("Notify_FillEnergy_Ads", null, "FillEnergy/Title", (PlayerModel.Instance.CurrentHealth - healthBefore));
                         TalkingDataManager.Instance.TD_VideoAdsPlay();
                         TalkingDataManager.Instance.TD_SupplyEnergy(TalkingDataManager.SUPPLY_BY_TYPE.ADS);
                     });

@@ -266,11 +266,10 @@ namespace DalneLio.Magnetism{
 		/// mode differs from the one requested. Callers then abort.
 		/// </summary>
 		bool IsDisplayConditionChanged(PlayMode mode,GameObject map){
-			bool result = (GameSceneManager.Instance.CurrentScene == GameScene.Battle
+			return GameSceneManager.Instance.CurrentScene == GameScene.Battle
 			               || GameSceneManager.Instance.CurrentScene == GameScene.EndlessBattle
 			               || map == null
-			               || BattleManager.Instance.CurrentPlayMode != mode);
-			return result;
+			               || BattleManager.Instance.CurrentPlayMode != mode;
 		}
 
 		/// <summary>
@@ -373,10 +372,9 @@ namespace DalneLio.Magnetism{
 				}catch{
 					// A non-numeric reply is read as JSON. If parsing fails, both sections stay 0,
 					// and the display coroutines keep waiting for them.
-					string info = result;
 					try
 					{
-						JsonData p = JsonMapper.ToObject(info);
+						JsonData p = JsonMapper.ToObject(result);
 						player.DaySection = int.Parse(p["daysection"].ToString());
 						player.NightSection = int.Parse(p["nightsection"].ToString());
 

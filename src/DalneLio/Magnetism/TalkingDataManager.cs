@@ -70,7 +70,7 @@ namespace DalneLio.Magnetism {
                     break;
             }
             eventName += "地图" + (sectionID / 100) + "关卡" + ((sectionID % 100) + 1).ToString("00");
-            CountBuyPeople(sectionID, eventName, progress, mode);
+            CountByPeople(sectionID, eventName, progress, mode);
             switch (progress)
             {
                 case BATTLE_PROGRESS.BEGIN:
@@ -150,7 +150,7 @@ namespace DalneLio.Magnetism {
             }
             TalkingDataGA.OnEvent("ModelDailyCount", dic);
         }
-        private void CountBuyPeople(int secitonId, string sectionName, BATTLE_PROGRESS progress, PlayMode mode = PlayMode.Day)
+        private void CountByPeople(int secitonId, string sectionName, BATTLE_PROGRESS progress, PlayMode mode = PlayMode.Day)
         {
             Dictionary<string, object> dic = new Dictionary<string, object>();
             switch (mode)

@@ -35,9 +35,9 @@ namespace DalneLio.Magnetism.Battle
 
         public void SetInvincibleButtonState()
         {
-            int num = PlayerModel.Instance.InvincibleNum;
-            InvincibleNumText.text = num.ToString();
-            InvincibleButton.interactable = num > 0;
+            int invincibleNum = PlayerModel.Instance.InvincibleNum;
+            InvincibleNumText.text = invincibleNum.ToString();
+            InvincibleButton.interactable = invincibleNum > 0;
         }
     }
 }

@@ -61,14 +61,13 @@ namespace DalneLio.Magnetism.Menu
 
         void InitView()
         {
-            int num = 0;
+            int requestNum = 0;
             // Shows zero until a successful request count has been saved.
             if (ES2.Exists(FaceBookManager.REQUSET_SUCCESS_NUM_KEY))
             {
-                int readValue = ES2.Load<int>(FaceBookManager.REQUSET_SUCCESS_NUM_KEY);
-                num = readValue;
+                requestNum = ES2.Load<int>(FaceBookManager.REQUSET_SUCCESS_NUM_KEY);
             }
-            _requestNumText.text = num.ToString();
+            _requestNumText.text = requestNum.ToString();
         }
 
         void OnClickAppRequest()

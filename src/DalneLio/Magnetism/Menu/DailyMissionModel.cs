@@ -16,7 +16,7 @@ namespace DalneLio.Magnetism.Menu
         //最多显示的任务数量
         public const int ShowMissionNum = 3;
         //任务完成状态
-        public const int MissionDoneFlag = (-1);
+        public const int MissionDoneFlag = -1;
 
 
         /// <summary>
@@ -219,13 +219,13 @@ namespace DalneLio.Magnetism.Menu
                 case PlayMode.Day:
                     if (sectionID.Equals(PlayerModel.Instance.NewDaySection))
                     {
-                        ProceedNewSectionDay(star, DailyMissionType.CompleteDayNewSection);
+                        ProceedNewSection(star, DailyMissionType.CompleteDayNewSection);
                     }
                     break;
                 case PlayMode.Night:
                     if (sectionID.Equals(PlayerModel.Instance.NewNightSection))
                     {
-                        ProceedNewSectionDay(star, DailyMissionType.CompleteNightNewSection);
+                        ProceedNewSection(star, DailyMissionType.CompleteNightNewSection);
                     }
                     break;
                 case PlayMode.Endless:
@@ -235,7 +235,7 @@ namespace DalneLio.Magnetism.Menu
             }
 
         }
-        void ProceedNewSectionDay(int star, DailyMissionType type)
+        void ProceedNewSection(int star, DailyMissionType type)
         {
             Array.ForEach(MissionTemplates, (sender) =>
             {

@@ -21,14 +21,14 @@ namespace DalneLio.Magnetism.Shop
         private bool hasDied;
         public  void Awake()
         {
-            base.BaseAwake();
+            BaseAwake();
 
         }
 
 
         public  void Start()
         {
-            base.BaseStart();
+            BaseStart();
             ChangeShowHeroType(ShopModel.Instance.CurrentShowHeroType);
             ShopModel.Instance.EnrolChangeShowHeroTypeListener(ChangeShowHeroType);
             Eye.state.Complete += OnAnimationComplete;
